@@ -1,0 +1,7 @@
+namespace Facebook.Unity
+{
+    /// <summary>
+    /// Hide unity delegate.
+    /// </summary>
+    public delegate void HideUnityDelegate(bool isUnityShown);
+}

@@ -1,0 +1,7 @@
+namespace Facebook.Unity
+{
+    /// <summary>
+    /// Init delegate.
+    /// </summary>
+    public delegate void InitDelegate();
+}
