@@ -290,7 +290,7 @@ public class SongsInterfaceScript : InteractableInterface
                 StartCoroutine(LoadModeScene());
             }
             else
-                if(CrossPlatformInput.TouchDown())
+                if(CrossPlatformInput.TouchDown(0))
                 {
                     Vector3 touchWorldPos = Camera.main.ScreenToWorldPoint(CrossPlatformInput.touches[0].position);
                     
@@ -338,7 +338,7 @@ public class SongsInterfaceScript : InteractableInterface
                         }
                 }
                 else
-                    if(CrossPlatformInput.TouchHeld())
+                    if(CrossPlatformInput.TouchHeld(0))
                     {
                         Vector3 touchWorldPos = Camera.main.ScreenToWorldPoint(CrossPlatformInput.touches[0].position);
                         
@@ -375,7 +375,7 @@ public class SongsInterfaceScript : InteractableInterface
                             }
                         }
                     }
-            if(CrossPlatformInput.TouchUp())
+            if(CrossPlatformInput.TouchUp(0))
             {
                 // Tapping checks the six visible songs against the press position, not the
                 // release, and is ignored if this touch already paged.

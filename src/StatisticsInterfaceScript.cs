@@ -132,7 +132,7 @@ public class StatisticsInterfaceScript : InteractableInterface
 				btnHighlight.StartAnimation(backHighlight, 0.25f);
 				StartCoroutine(TransitToSongs());
 			}
-			else if(CrossPlatformInput.TouchDown())
+			else if(CrossPlatformInput.TouchDown(0))
 			{
 				Vector3 touchWorldPos = Camera.main.ScreenToWorldPoint(CrossPlatformInput.touches[0].position);
 

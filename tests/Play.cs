@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The engine's state is static, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>A fresh engine and host with its own data folder, driven by typed commands.</summary>
+public class Play : IDisposable
+{
+	public readonly string data = Path.Combine(Path.GetTempPath(), "rhythm-test-" + Guid.NewGuid().ToString("N"));
+	public readonly List<string> log = new List<string>();
+	public Host host;
+
+	public Play(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, SystemLanguage language = SystemLanguage.English)
+	{
+		Directory.CreateDirectory(data);
+		Start(platform, language);
+	}
+
+	/// <summary>Launches the player again on the same data folder.</summary>
+	public void Start(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, SystemLanguage language = SystemLanguage.English)
+	{
+		host = new Host(data, platform, language, 7, log.Add);
+	}
+
+	public Play Run(params string[] commands)
+	{
+		foreach (string c in commands) host.Run(c);
+		return this;
+	}
+
+	public string Scene { get { return Engine.sceneName; } }
+
+	/// <summary>The text of the active Text at the object path.</summary>
+	public string Text(string path)
+	{
+		Text t = Engine.Active<Text>().FirstOrDefault(x => Host.Path(x.transform) == path);
+		Assert.True(t != null, "no text " + path);
+		return t.text;
+	}
+
+	public T Find<T>() where T : Component { return Engine.Active<T>().FirstOrDefault(); }
+
+	/// <summary>Launch to the title, tap, wait for Mode.</summary>
+	public Play ToMode() { return Run("wait 4", "tap 0 0", "wait 3"); }
+
+	public void Dispose()
+	{
+		try { Directory.Delete(data, true); } catch (IOException) { }
+	}
+}
