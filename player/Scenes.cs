@@ -21,10 +21,8 @@ public static partial class Scenes
 		Engine.AddScene("Logo", Logo);
 		Engine.AddScene("Title", Title);
 		Engine.AddScene("Mode", Mode);
-		RegisterMore();
+		Engine.AddScene("Songs", Songs);
 	}
-
-	static partial void RegisterMore();
 
 	/// <summary>Closes in half a second (GateClose) and opens in half a second (GateOpen).</summary>
 	static GameObject GatePrefab(string name)

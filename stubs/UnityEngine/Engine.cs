@@ -127,7 +127,15 @@ namespace UnityEngine
 			co.lastFrame = frameCount;
 			if (co.done) return;
 			if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; return; }
-			if (!co.routine.MoveNext()) co.done = true;
+			try
+			{
+				if (!co.routine.MoveNext()) co.done = true;
+			}
+			catch (Exception e)
+			{
+				co.done = true;
+				Debug.LogError(e);
+			}
 		}
 
 		internal static void Register(GameObject go) { go.order = NextOrder(); objects.Add(go); }
