@@ -47,8 +47,7 @@ public class MenuJobTests
 			p.Run("tap -2 0.3", "wait 0.1");
 			Assert.Equal("FREE MODE", p.Text("Gate(Clone)/Gate Name"));
 			p.Run("wait 1");
-			Assert.Contains("no scene Songs", p.log);
-			p.Run("wait 0.1");
+			Assert.Equal("Songs", p.Scene);
 		}
 	}
 

@@ -49,6 +49,9 @@ public class Play : IDisposable
 	/// <summary>Launch to the title, tap, wait for Mode.</summary>
 	public Play ToMode() { return Run("wait 4", "tap 0 0", "wait 3"); }
 
+	/// <summary>On to the song list through the free-mode block.</summary>
+	public Play ToSongs() { return ToMode().Run("tap -2 0.3", "wait 0.5", "tap -2 0.3", "wait 3"); }
+
 	public void Dispose()
 	{
 		try { Directory.Delete(data, true); } catch (IOException) { }
