@@ -22,6 +22,8 @@ public static partial class Scenes
 		Engine.AddScene("Title", Title);
 		Engine.AddScene("Mode", Mode);
 		Engine.AddScene("Songs", Songs);
+		Engine.AddScene("Game", Game);
+		Engine.AddScene("Result", Result);
 	}
 
 	/// <summary>Closes in half a second (GateClose) and opens in half a second (GateOpen).</summary>
