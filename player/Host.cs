@@ -17,6 +17,7 @@ public class Host
 	{
 		this.output = output;
 		Engine.Reset(dataPath, platform, language, seed);
+		Facebook.Unity.FB.Reset();
 		Engine.log = output;
 		Engine.SceneLoaded += name => output("scene " + name);
 		Scenes.Register();

@@ -52,6 +52,43 @@ public class Play : IDisposable
 	/// <summary>On to the song list through the free-mode block.</summary>
 	public Play ToSongs() { return ToMode().Run("tap -2 0.3", "wait 0.5", "tap -2 0.3", "wait 3"); }
 
+	/// <summary>On from the song list into play: the selected song starts.</summary>
+	public Play ToGame()
+	{
+		ToSongs().Run("tap -3 0");
+		for (int i = 0; i < 1200 && GameMainScript.gameStatus != 1; i++) host.Frame();
+		Assert.Equal(1, GameMainScript.gameStatus);
+		return this;
+	}
+
+	/// <summary>Runs frames until the judged track time reaches ms.</summary>
+	public Play Until(int ms)
+	{
+		for (int i = 0; i < 3000 && GameMainScript.trackTime < ms; i++) host.Frame();
+		return this;
+	}
+
+	/// <summary>Runs frames until the named scene has loaded and started.</summary>
+	public Play UntilScene(string name)
+	{
+		for (int i = 0; i < 3000 && Scene != name; i++) host.Frame();
+		Assert.Equal(name, Scene);
+		host.Frame();
+		return this;
+	}
+
+	/// <summary>Taps through the unlock panel and waits for the result screen to take input.</summary>
+	public Play ThroughPanel()
+	{
+		ResultMainScript result = Find<ResultMainScript>();
+		for (int i = 0; i < 60 && !result.interactable; i++)
+		{
+			if (GameObject.Find("Dialog(Clone)") != null) return this;
+			Run("wait 1", "tap 0 2");
+		}
+		return this;
+	}
+
 	public void Dispose()
 	{
 		try { Directory.Delete(data, true); } catch (IOException) { }

@@ -16,6 +16,9 @@ namespace Facebook.Unity
 	{
 		public static bool IsInitialized { get; private set; }
 
+		/// <summary>Stand-in only: the state of a freshly started program.</summary>
+		public static void Reset() { IsInitialized = false; }
+
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
 		{
 			IsInitialized = true;
