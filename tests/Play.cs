@@ -55,7 +55,7 @@ public class Play : IDisposable
 	/// <summary>On from the song list into play: the selected song starts.</summary>
 	public Play ToGame()
 	{
-		ToSongs().Run("tap -3 0");
+		ToSongs().Run("tap -3 0").UntilScene("Game");
 		for (int i = 0; i < 1200 && GameMainScript.gameStatus != 1; i++) host.Frame();
 		Assert.Equal(1, GameMainScript.gameStatus);
 		return this;
