@@ -24,6 +24,7 @@ public static partial class Scenes
 		Engine.AddScene("Songs", Songs);
 		Engine.AddScene("Game", Game);
 		Engine.AddScene("Result", Result);
+		Engine.AddScene("Store", Store);
 	}
 
 	/// <summary>Closes in half a second (GateClose) and opens in half a second (GateOpen).</summary>
