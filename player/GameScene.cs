@@ -4,77 +4,121 @@ using static Kit;
 
 public static partial class Scenes
 {
+	/// <summary>The parts that the Game and Tutorial scenes share.</summary>
+	public class Field
+	{
+		public ScoreController scoreboard;
+		public Text songName, diff, level;
+		public SpriteRenderer background, mask_black, mask_white, topLeft, bottomRight;
+		public AudioSource track;
+		public KnobController[] knob = new KnobController[3];
+		public CenterHintController[] centerHints = new CenterHintController[3];
+		public GraHintController[] graHints = new GraHintController[2];
+		public BackgroundVibrationControl bgControl;
+		public GameObject hintSector, s_click, c_click, drag, s_hold, c_hold, d_hold;
+		public Sprite[] s_clickSprite, dragSprite, c_baseSprite;
+		public Sprite s_simulSprite, c_simulSprite, d_simulSprite;
+	}
+
 	/// <summary>The Game scene: the pause button at (-3.7, 2.1); dials at (-1.7, -0.1), (0, 0), (1.7, 0.1).</summary>
 	public static void Game()
 	{
 		Camera();
 		GameMainScript game = Script<GameMainScript>("Game");
 		Audio(game.gameObject);
-		PlayField(game);
-		game.gatePrefab = Gate;
-		game.loadingLogo = LoadingLogo;
-		game.gameGatePrefab = GameGate;
-		game.pausePopup = PausePopup();
-		game.endSfx = Clip("end", 1f);
-		game.buttonSfx = Clip("button", 0.2f);
-		for (int i = 0; i < 2; i++)
-		{
-			GameObject g = Sprite("Gravitas Hint " + i, null, i == 0 ? -3f : 3f, 0).gameObject;
-			game.graHints[i] = g.AddComponent<GraHintController>();
-			Anim(g, "GraHintAnimation", 0.5f);
-		}
-		game.bgControl = Sprite("Background Pulse", null).gameObject.AddComponent<BackgroundVibrationControl>();
-		Anim(game.bgControl.gameObject, "BackgroundAnimation", 0.2f);
-		game.s_simulSprite = Blank("side simul");
-		game.c_simulSprite = Blank("centre simul");
-		game.d_simulSprite = Blank("drag simul");
-		game.hintSector = Prefab(Holder("Hint Sector", "Sector"));
-		game.s_click = NotePrefab("Side Click", "sclick", false);
-		game.c_click = Prefab(Holder("Centre Click", "simul"));
-		game.drag = NotePrefab("Drag", "drag", false);
-		game.s_hold = NotePrefab("Side Hold", "sclick", true);
-		GameObject centreHold = Holder("Centre Hold", "simul");
-		Sprite("Base", Obj("choldbase", centreHold));
-		game.c_hold = Prefab(centreHold);
-		game.d_hold = NotePrefab("Drag Hold", "drag", true);
+		Field f = PlayField();
+		game.scoreboard = f.scoreboard;
+		game.songName = f.songName;
+		game.diff = f.diff;
+		game.level = f.level;
+		game.background = f.background;
+		game.mask_black = f.mask_black;
+		game.mask_white = f.mask_white;
+		game.track = f.track;
+		game.knob = f.knob;
+		game.centerHints = f.centerHints;
+		game.graHints = f.graHints;
+		game.diffColors = new[] { new Color(0.3f, 0.8f, 1f), new Color(0.4f, 1f, 0.4f), new Color(1f, 0.6f, 0f), new Color(1f, 0.3f, 0.3f), new Color(0.7f, 0.3f, 1f) };
+		game.topLeft = f.topLeft;
+		game.bottomRight = f.bottomRight;
+		game.bgControl = f.bgControl;
+		game.s_clickSprite = f.s_clickSprite;
+		game.dragSprite = f.dragSprite;
+		game.c_baseSprite = f.c_baseSprite;
+		game.s_simulSprite = f.s_simulSprite;
+		game.c_simulSprite = f.c_simulSprite;
+		game.d_simulSprite = f.d_simulSprite;
+		game.hintSector = f.hintSector;
+		game.s_click = f.s_click;
+		game.c_click = f.c_click;
+		game.drag = f.drag;
+		game.s_hold = f.s_hold;
+		game.c_hold = f.c_hold;
+		game.d_hold = f.d_hold;
 		game.s_judgeEffect = JudgeEffect<JudgeEffectController>("Side Judge Effect");
 		game.c_judgeEffect = JudgeEffect<JudgeEffectController>("Centre Judge Effect");
-	}
-
-	/// <summary>What the Game and Tutorial scenes share: score, dials, hints, gauge, track and decorations.</summary>
-	static void PlayField(GameMainScript game)
-	{
-		game.scoreboard = Script<ScoreController>("Score", null, 2.4f, 2.1f);
-		game.scoreboard.scoreText = Text("Score Text", game.scoreboard.gameObject, 0, 0, 60);
-		game.scoreboard.accurText = Text("Accuracy Text", game.scoreboard.gameObject, 0, -0.4f, 36);
-		Anim(game.scoreboard.gameObject, "ScoreAnimation", 0.3f).Curve("lerp", 0f, 0.3f);
-		game.songName = Text("Song Name", null, -2f, 2.2f, 24);
-		game.diff = Text("Difficulty", null, -2f, 1.9f, 18);
-		game.level = Text("Level", null, -1f, 1.9f, 18);
-		game.background = Sprite("Background", null);
-		game.mask_black = Sprite("Mask Black", null);
-		game.mask_white = Sprite("Mask White", null);
-		game.track = Audio(Obj("Track"));
-		for (int i = 0; i < 3; i++)
-		{
-			game.knob[i] = Knob(i);
-			GameObject hint = Sprite("Centre Hint " + i, game.knob[i].gameObject).gameObject;
-			game.centerHints[i] = hint.AddComponent<CenterHintController>();
-			for (int j = 0; j < 3; j++) Anim(hint, "CenterHintAnimation" + j, 1f);
-		}
-		game.diffColors = new[] { new Color(0.3f, 0.8f, 1f), new Color(0.4f, 1f, 0.4f), new Color(1f, 0.6f, 0f), new Color(1f, 0.3f, 0.3f), new Color(0.7f, 0.3f, 1f) };
-		game.topLeft = Sprite("Top Left", null, -3.5f, 2f);
-		game.bottomRight = Sprite("Bottom Right", null, 3.5f, -2f);
 		game.ctrlGauge = Script<GaugeController>("Control Gauge", null, 0, -2.2f);
 		game.ctrlGauge.left = Sprite("Left", game.ctrlGauge.gameObject).gameObject;
 		game.ctrlGauge.right = Sprite("Right", game.ctrlGauge.gameObject).gameObject;
 		game.pause = Sprite("Pause", null, -3.7f, 2.1f);
 		game.pauseSpr = Blank("pause");
 		game.pause2Spr = Blank("pause pressed");
-		game.s_clickSprite = Blanks("side click", 3);
-		game.dragSprite = Blanks("drag", 3);
-		game.c_baseSprite = Blanks("centre base", 3);
 		game.hintSfxSource = Audio(Obj("Hint Sound"), Clip("hint", 0.1f));
+		game.gatePrefab = Gate;
+		game.loadingLogo = LoadingLogo;
+		game.gameGatePrefab = GameGate;
+		game.pausePopup = PausePopup();
+		game.endSfx = Clip("end", 1f);
+		game.buttonSfx = Clip("button", 0.2f);
+	}
+
+	static Field PlayField()
+	{
+		Field f = new Field();
+		f.scoreboard = Script<ScoreController>("Score", null, 2.4f, 2.1f);
+		f.scoreboard.scoreText = Text("Score Text", f.scoreboard.gameObject, 0, 0, 60);
+		f.scoreboard.accurText = Text("Accuracy Text", f.scoreboard.gameObject, 0, -0.4f, 36);
+		Anim(f.scoreboard.gameObject, "ScoreAnimation", 0.3f).Curve("lerp", 0f, 0.3f);
+		f.songName = Text("Song Name", null, -2f, 2.2f, 24);
+		f.diff = Text("Difficulty", null, -2f, 1.9f, 18);
+		f.level = Text("Level", null, -1f, 1.9f, 18);
+		f.background = Sprite("Background", null);
+		f.mask_black = Sprite("Mask Black", null);
+		f.mask_white = Sprite("Mask White", null);
+		f.track = Audio(Obj("Track"));
+		for (int i = 0; i < 3; i++)
+		{
+			f.knob[i] = Knob(i);
+			GameObject hint = Sprite("Centre Hint " + i, f.knob[i].gameObject).gameObject;
+			f.centerHints[i] = hint.AddComponent<CenterHintController>();
+			for (int j = 0; j < 3; j++) Anim(hint, "CenterHintAnimation" + j, 1f);
+		}
+		f.topLeft = Sprite("Top Left", null, -3.5f, 2f);
+		f.bottomRight = Sprite("Bottom Right", null, 3.5f, -2f);
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject g = Sprite("Gravitas Hint " + i, null, i == 0 ? -3f : 3f, 0).gameObject;
+			f.graHints[i] = g.AddComponent<GraHintController>();
+			Anim(g, "GraHintAnimation", 0.5f);
+		}
+		f.bgControl = Sprite("Background Pulse", null).gameObject.AddComponent<BackgroundVibrationControl>();
+		Anim(f.bgControl.gameObject, "BackgroundAnimation", 0.2f);
+		f.s_clickSprite = Blanks("side click", 3);
+		f.dragSprite = Blanks("drag", 3);
+		f.c_baseSprite = Blanks("centre base", 3);
+		f.s_simulSprite = Blank("side simul");
+		f.c_simulSprite = Blank("centre simul");
+		f.d_simulSprite = Blank("drag simul");
+		f.hintSector = Prefab(Holder("Hint Sector", "Sector"));
+		f.s_click = NotePrefab("Side Click", "sclick", false);
+		f.c_click = Prefab(Holder("Centre Click", "simul"));
+		f.drag = NotePrefab("Drag", "drag", false);
+		f.s_hold = NotePrefab("Side Hold", "sclick", true);
+		GameObject centreHold = Holder("Centre Hold", "simul");
+		Sprite("Base", Obj("choldbase", centreHold));
+		f.c_hold = Prefab(centreHold);
+		f.d_hold = NotePrefab("Drag Hold", "drag", true);
+		return f;
 	}
 
 	static KnobController Knob(int i)

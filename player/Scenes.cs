@@ -25,6 +25,7 @@ public static partial class Scenes
 		Engine.AddScene("Game", Game);
 		Engine.AddScene("Result", Result);
 		Engine.AddScene("Store", Store);
+		Engine.AddScene("Tutorial", Tutorial);
 	}
 
 	/// <summary>Closes in half a second (GateClose) and opens in half a second (GateOpen).</summary>
