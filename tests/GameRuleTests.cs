@@ -38,6 +38,38 @@ public class JudgeRuleTests
 	}
 
 	[Fact]
+	public void TapGradesChangeAtEachTimingWindowEdge()
+	{
+		using (Play p = new Play())
+		{
+			FieldInfo clock = typeof(GameMainScript).GetField("floatTime", BindingFlags.Instance | BindingFlags.NonPublic);
+			p.ToGame();
+			GameMainScript game = p.Find<GameMainScript>();
+			int[] edges = { 34, 50, 67, 134, 267 };
+			int note = 0;
+			for (int e = 0; e < 5; e++)
+			{
+				foreach (int sign in new[] { 1, -1 })
+				{
+					for (int outside = 0; outside < 2; outside++)
+					{
+						int start = 11000 + 150 * note;
+						int time = start + sign * (edges[e] + outside);
+						while (GameMainScript.trackTime < time - 40) p.host.Frame();
+						// The next frame's clock, so that the latency puts the tap exactly at time.
+						Session.latency = Mathf.RoundToInt((float)clock.GetValue(game) + Time.deltaTime * 1000.0f) - time;
+						int[] before = (int[])Session.judgeCount.Clone();
+						p.Run(note % 2 == 0 ? "tap -0.5 -0.1" : "tap 0.5 0.1");
+						Assert.Equal(time, GameMainScript.trackTime);
+						Assert.Equal(before[6 - e - outside] + 1, Session.judgeCount[6 - e - outside]);
+						note++;
+					}
+				}
+			}
+		}
+	}
+
+	[Fact]
 	public void AWaitingNoteIsMissedAfter400Ms()
 	{
 		using (Play p = new Play())
