@@ -61,15 +61,7 @@ public class DataLoadingTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("s01_2_score", 1234);
-			PlayerPrefs.SetInt("s01_ecsunlocked", 1);
-			PlayerPrefs.SetInt("s01_dysunlocked", 1);
-			PlayerPrefs.SetInt("s02_ecsunlocked", 1);
-			PlayerPrefs.SetInt("s02_dysunlocked", 1);
-			PlayerPrefs.SetInt("s03_ecsunlocked", 1);
-			PlayerPrefs.SetInt("cond1_unlocked", 0);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_2_score", 1234), ("s01_ecsunlocked", 1), ("s01_dysunlocked", 1), ("s02_ecsunlocked", 1), ("s02_dysunlocked", 1), ("s03_ecsunlocked", 1), ("cond1_unlocked", 0));
 			p.Run("wait 0.1");
 			DataManager.SongData s01 = DataManager.songData[DataManager.FindSongFromID("s01")];
 			Assert.Equal(new[] { 2, 5, 8, 11, 13 }, s01.level);
@@ -109,9 +101,7 @@ public class DataLoadingTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("roul1_unlocked", 1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("roul1_unlocked", 1));
 			p.Run("wait 0.1");
 			DataManager.SongData cond = DataManager.songData[DataManager.FindSongFromID("cond1")];
 			DataManager.SongData s01 = DataManager.songData[DataManager.FindSongFromID("s01")];

@@ -88,9 +88,7 @@ public class JudgeRuleTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("gamemode", 2);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("gamemode", 2));
 			p.ToGame();
 			GameObject[] pool = (GameObject[])typeof(GameMainScript).GetField("s_clickPool", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p.Find<GameMainScript>());
 			// In the dense run, taps 150 ms apart are alive from 1.2 s before one spawns to 0.6 s after.
@@ -145,11 +143,7 @@ public class ResultRuleTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("s01_0_clear", 2);
-			PlayerPrefs.SetInt("s01_0_fcombo", 2);
-			PlayerPrefs.SetInt("s01_0_score", 1500000);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_0_clear", 2), ("s01_0_fcombo", 2), ("s01_0_score", 1500000));
 			Result(p, 0, 0, 1400000, 9000, 20, 19);
 			Assert.Equal(2, PlayerPrefs.GetInt("s01_0_clear"));
 			Assert.Equal(2, PlayerPrefs.GetInt("s01_0_fcombo"));
@@ -196,10 +190,7 @@ public class ResultRuleTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("s01_0_pcount", savedPlays);
-			PlayerPrefs.SetInt("s01_0_clear", savedClear);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_0_pcount", savedPlays), ("s01_0_clear", savedClear));
 			p.Run("wait 0.1");
 			DataManager.unlockData.Clear();
 			DataManager.unlockData.Add("cond1", new[] { new DataManager.UnlockData { songID = "s01", chart = 0, type = type, amount = amount } });

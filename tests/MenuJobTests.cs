@@ -36,9 +36,7 @@ public class MenuJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("s01_0_clear", 1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_0_clear", 1));
 			p.ToMode();
 			Assert.Equal("CLEARED\n<size=30>1/21</size>", p.Text("Free Mode/Info"));
 			Assert.Equal("New here? Try the tutorial!", p.Text("Tutorial Hint Tag/Hint/Text"));

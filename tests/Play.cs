@@ -28,6 +28,14 @@ public class Play : IDisposable
 		host = new Host(data, platform, language, 7, log.Add);
 	}
 
+	/// <summary>Saves these prefs and launches the player again.</summary>
+	public void Relaunch(params (string key, int value)[] prefs)
+	{
+		foreach (var pref in prefs) PlayerPrefs.SetInt(pref.key, pref.value);
+		PlayerPrefs.Save();
+		Start();
+	}
+
 	public Play Run(params string[] commands)
 	{
 		foreach (string c in commands) host.Run(c);

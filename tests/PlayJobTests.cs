@@ -43,9 +43,7 @@ public class PlayJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("gamemode", 1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("gamemode", 1));
 			p.ToGame();
 			for (int i = 0; i < 1200 && GameMainScript.gameStatus != 7; i++) p.host.Frame();
 			Assert.Equal(0, Session.ctrlGauge);
@@ -61,9 +59,7 @@ public class PlayJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("gamemode", 2);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("gamemode", 2));
 			p.ToGame().UntilScene("Result");
 			Assert.Equal(34, Session.judgeCount[6]);
 			Assert.Equal(2200000, Session.totalScore);
@@ -116,10 +112,7 @@ public class PlayJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("s01_0_score", 600000);
-			PlayerPrefs.SetInt("s01_0_accur", 6000);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_0_score", 600000), ("s01_0_accur", 6000));
 			p.ToGame().Until(1492).Run("tap -2.9 -0.1").UntilScene("Result");
 			Assert.Equal(1, PlayerPrefs.GetInt("s01_0_pcount"));
 			Assert.Equal(1, PlayerPrefs.GetInt("s01_0_mcombo"));
@@ -148,9 +141,7 @@ public class PlayJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("points", 600);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("points", 600));
 			p.ToGame().UntilScene("Result").Run("wait 7").ThroughPanel();
 			Assert.Equal("Spend 500 points on a lucky draw?", p.Text("Dialog(Clone)/Message"));
 			int before = Session.songPoints;
@@ -171,9 +162,7 @@ public class PlayJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("points", 600);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("points", 600));
 			p.ToGame().UntilScene("Result").Run("wait 7").ThroughPanel();
 			int before = Session.songPoints;
 			p.Run("tap 1 -0.8", "wait 0.1");

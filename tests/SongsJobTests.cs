@@ -38,10 +38,7 @@ public class SongsJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("s01_ecsunlocked", 1);
-			PlayerPrefs.SetInt("chart", 2);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_ecsunlocked", 1), ("chart", 2));
 			p.ToSongs().Run("tap -0.8 0.98", "wait 0.2");
 			Assert.Equal("ECS", p.Text("Song List/Selected/Difficulty"));
 			p.Run("tap -0.8 0.98", "wait 0.2");
@@ -131,16 +128,7 @@ public class SongsJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("s01_0_score", 2000000);
-			PlayerPrefs.SetInt("s01_0_accur", 9500);
-			PlayerPrefs.SetInt("s01_0_pcount", 1);
-			PlayerPrefs.SetInt("s01_0_clear", 2);
-			PlayerPrefs.SetInt("s01_0_fcombo", 2);
-			PlayerPrefs.SetInt("s02_1_score", 1000000);
-			PlayerPrefs.SetInt("s02_1_accur", 8500);
-			PlayerPrefs.SetInt("s02_1_pcount", 1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_0_score", 2000000), ("s01_0_accur", 9500), ("s01_0_pcount", 1), ("s01_0_clear", 2), ("s01_0_fcombo", 2), ("s02_1_score", 1000000), ("s02_1_accur", 8500), ("s02_1_pcount", 1));
 			p.ToSongs().Run("tap 3.7 -0.7", "wait 1.5");
 			Assert.Equal("300<size=25>0000</size>", p.Text("Statistics/Total Score"));
 			Assert.Equal("90.<size=25>00</size>%", p.Text("Statistics/Average Accuracy"));
@@ -168,12 +156,7 @@ public class SongsRuleTests
 		{
 			// ECS value 1 (bit 0), LUN clear CLEAR (3 -> 2 << 10), ELA full combo FLAWLESS (3 << 8).
 			int packed = 0x1 | (2 << 10) | (3 << 8);
-			PlayerPrefs.SetInt("filter", packed);
-			PlayerPrefs.SetInt("s01_ecsunlocked", 1);
-			PlayerPrefs.SetInt("s01_2_clear", 1);
-			PlayerPrefs.SetInt("s01_1_fcombo", 2);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("filter", packed), ("s01_ecsunlocked", 1), ("s01_2_clear", 1), ("s01_1_fcombo", 2));
 			p.ToSongs().Run("tap 3.7 -1.4", "wait 1.5");
 			Assert.Equal("UNLOCKED", p.Text("Filter Sort/Clear Filter 3/Text"));
 			Assert.Equal("CLEAR", p.Text("Filter Sort/Clear Filter 2/Text"));
@@ -189,9 +172,7 @@ public class SongsRuleTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("filter", 0x1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("filter", 0x1));
 			p.ToSongs();
 			Assert.Equal(0, Session.filter);
 			Assert.Equal(0, PlayerPrefs.GetInt("filter", -1));
@@ -205,8 +186,7 @@ public class SongsRuleTests
 		using (Play p = new Play())
 		{
 			PlayerPrefs.SetString("songid", "s07");
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch();
 			p.ToSongs();
 			Assert.Equal(6, Session.selected);
 			Assert.Equal(3, Session.songsPageCursor);
@@ -220,14 +200,8 @@ public class SongsRuleTests
 	{
 		using (Play p = new Play())
 		{
-			int[] scores = { 2150000, 1900000, 599999 };
-			for (int i = 0; i < 3; i++)
-			{
-				PlayerPrefs.SetInt("s0" + (i + 1) + "_0_score", scores[i]);
-				PlayerPrefs.SetInt("s0" + (i + 1) + "_0_pcount", 1);
-			}
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("s01_0_score", 2150000), ("s02_0_score", 1900000), ("s03_0_score", 599999),
+				("s01_0_pcount", 1), ("s02_0_pcount", 1), ("s03_0_pcount", 1));
 			p.ToSongs();
 			UnselectedSongDisplay[] slots = p.Find<SongsInterfaceScript>().songDisplay;
 			Assert.Same(slots[3].ratingKind[9], slots[3].ratingPic.sprite);

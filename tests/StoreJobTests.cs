@@ -13,9 +13,7 @@ public class StoreJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("points", 120);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("points", 120));
 			ToStore(p);
 			Assert.Equal("Store", p.Scene);
 			Assert.Equal("HK$15.<size=16>00</size>", p.Text("Store/Products/Product 2/Price"));
@@ -146,17 +144,11 @@ public class PurchaseRuleTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("songpack_purchased", 1);
-			PlayerPrefs.SetInt("premiere_purchased", 1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("songpack_purchased", 1), ("premiere_purchased", 1));
 			p.Run("wait 0.1");
 			Assert.False(DataManager.productData[1].purchased);
 			Assert.False(DataManager.productData[2].purchased);
-			PlayerPrefs.SetInt("shop1_unlocked", 1);
-			PlayerPrefs.SetInt("premiere", 1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("shop1_unlocked", 1), ("premiere", 1));
 			p.Run("wait 0.1");
 			Assert.True(DataManager.productData[1].purchased);
 			Assert.True(DataManager.productData[2].purchased);

@@ -22,11 +22,7 @@ public class TutorialJobTests
 	{
 		using (Play p = new Play())
 		{
-			PlayerPrefs.SetInt("sidespeed", 300);
-			PlayerPrefs.SetInt("centerspeed", 250);
-			PlayerPrefs.SetInt("gamemode", 1);
-			PlayerPrefs.Save();
-			p.Start();
+			p.Relaunch(("sidespeed", 300), ("centerspeed", 250), ("gamemode", 1));
 			ToTutorial(p);
 			Assert.Equal(2, Session.gameMode);
 			int lastExact = 0;
