@@ -140,8 +140,6 @@ namespace UnityEngine
 
 		internal static void Register(GameObject go) { go.order = NextOrder(); objects.Add(go); }
 
-		internal static void Created(GameObject go) { }
-
 		internal static void ActiveChanged(GameObject go, bool active)
 		{
 			foreach (Transform t in Tree(go.transform))

@@ -64,8 +64,7 @@ namespace UnityEngine
 		static readonly string[] imageExt = { ".png", ".jpg", ".jpeg" };
 		static readonly string[] audioExt = { ".ogg" };
 
-		/// <summary>Stand-in only: the Resources folder.</summary>
-		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		static readonly string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		internal static void Reset() { cache.Clear(); }
 
@@ -209,9 +208,8 @@ namespace UnityEngine
 			return clip;
 		}
 
-		/// <summary>Stand-in only: the clip playing and its time.</summary>
+		/// <summary>Stand-in only: the clip playing.</summary>
 		public string currentClip { get { return current == null ? null : current.name; } }
-		public float currentTime { get { return clock; } }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
 		{

@@ -150,7 +150,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { values[key] = "i" + value.ToString(CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { values[key] = "s" + value; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
 
 		public static int GetInt(string key, int defaultValue = 0)
 		{
