@@ -173,8 +173,7 @@ public static partial class Scenes
 		GameObject go = Obj("Pause Popup");
 		PausePanelController pause = go.AddComponent<PausePanelController>();
 		Audio(go);
-		Animator(go).AddClip("PauseUIAnimation1", 0.3f).Event(0.3f, "AnimationEnd1");
-		Animator(go).AddClip("PauseUIAnimation2", 0.3f).Event(0.3f, "AnimationEnd2");
+		PanelClips(go, "PauseUIAnimation");
 		pause.gatePrefab = Gate;
 		pause.titleText = Text("Title", go, 0, 1f, 36);
 		pause.dialogPrefab = Dialog;
@@ -248,8 +247,7 @@ public static partial class Scenes
 		GameObject go = Obj("Unlock Panel");
 		UnlockPanelController panel = go.AddComponent<UnlockPanelController>();
 		Audio(go);
-		Animator(go).AddClip("UnlockUIAnimation1", 0.3f).Event(0.3f, "AnimationEnd1");
-		Animator(go).AddClip("UnlockUIAnimation2", 0.3f).Event(0.3f, "AnimationEnd2");
+		PanelClips(go, "UnlockUIAnimation");
 		panel.gatePrefab = Gate;
 		panel.titleText = Text("Title", go, 0, 1.8f, 30);
 		panel.sfx = Clip("next", 0.2f);

@@ -77,9 +77,10 @@ public class Host
 	public void Pointer(float x, float y, bool down, bool held, bool up)
 	{
 		pointer = new Vector3(x, y);
-		Input.SetPointer(new Vector3(x * 100f + 400f, y * 100f + 240f), down, held, up);
+		Vector3 screen = new Vector3(x * 100f + 400f, y * 100f + 240f);
+		Input.SetPointer(screen, down, held, up);
 		Frame();
-		Input.SetPointer(pointer * 100f + new Vector3(400f, 240f), false, held || (down && !up), false);
+		Input.SetPointer(screen, false, held || (down && !up), false);
 	}
 
 	public void Wait(float seconds)

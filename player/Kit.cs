@@ -81,6 +81,16 @@ public static class Kit
 		return clip;
 	}
 
+	/// <summary>
+	/// A panel's two clips of 0.3 s: NAME1, the default, ends in AnimationEnd1 (opened) and NAME2
+	/// in AnimationEnd2 (closed).
+	/// </summary>
+	public static void PanelClips(GameObject go, string name)
+	{
+		Animator(go).AddClip(name + "1", 0.3f).Event(0.3f, "AnimationEnd1");
+		Animator(go).AddClip(name + "2", 0.3f).Event(0.3f, "AnimationEnd2");
+	}
+
 	public static GameObject Prefab(GameObject go)
 	{
 		return Engine.MarkPrefab(go);

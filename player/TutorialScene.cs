@@ -49,8 +49,7 @@ public static partial class Scenes
 		GameObject go = Obj("Tutorial Panel");
 		TutorialPanelScript panel = go.AddComponent<TutorialPanelScript>();
 		Audio(go);
-		Animator(go).AddClip("UnlockUIAnimation1", 0.3f).Event(0.3f, "AnimationEnd1");
-		Animator(go).AddClip("UnlockUIAnimation2", 0.3f).Event(0.3f, "AnimationEnd2");
+		PanelClips(go, "UnlockUIAnimation");
 		panel.gatePrefab = Gate;
 		panel.titleText = Text("Title", go, 0, 1.8f, 30);
 		panel.msgPrefab = MessagePrefab("Tutorial Message");
