@@ -11,7 +11,7 @@ using UnityEngine.UI;
 public class Host
 {
 	readonly Action<string> output;
-	Vector3 pointer;
+	readonly Dictionary<int, Vector3> pointers = new Dictionary<int, Vector3>();
 
 	public Host(string dataPath, RuntimePlatform platform, SystemLanguage language, int seed, Action<string> output)
 	{
@@ -35,17 +35,25 @@ public class Host
 		}
 	}
 
-	/// <summary>Runs one typed command: tap, press, drag, release, key escape, wait, show.</summary>
+	/// <summary>
+	/// Runs one typed command: tap, press, drag, release (each with an optional finger number, 0
+	/// unless given), key escape, wait, show.
+	/// </summary>
 	public void Run(string line)
 	{
 		string[] w = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0) return;
 		switch (w[0])
 		{
-			case "tap": Tap(Number(w, 1), Number(w, 2)); break;
-			case "press": Pointer(Number(w, 1), Number(w, 2), true, false, false); break;
-			case "drag": Pointer(Number(w, 1), Number(w, 2), false, true, false); break;
-			case "release": Pointer(pointer.x, pointer.y, false, false, true); break;
+			case "tap": Tap(Number(w, 1), Number(w, 2), Finger(w, 3)); break;
+			case "press": Pointer(Number(w, 1), Number(w, 2), true, false, Finger(w, 3)); break;
+			case "drag": Pointer(Number(w, 1), Number(w, 2), false, false, Finger(w, 3)); break;
+			case "release":
+				int finger = Finger(w, 1);
+				Vector3 at;
+				pointers.TryGetValue(finger, out at);
+				Pointer(at.x, at.y, false, true, finger);
+				break;
 			case "key":
 				if (w.Length < 2 || w[1] != "escape") throw new FormatException();
 				Input.PressKey(KeyCode.Escape);
@@ -63,24 +71,31 @@ public class Host
 		return float.Parse(w[i], CultureInfo.InvariantCulture);
 	}
 
+	/// <summary>Fingers 0 to 15: a touch's fingerId on Android; on the desktop only finger 0, the mouse, acts.</summary>
+	static int Finger(string[] w, int i)
+	{
+		int finger = w.Length > i ? int.Parse(w[i], CultureInfo.InvariantCulture) : 0;
+		if (finger < 0 || finger > 15) throw new FormatException();
+		return finger;
+	}
+
 	/// <summary>Press and release within one frame (on Android, a frame each, as touches come).</summary>
-	public void Tap(float x, float y)
+	public void Tap(float x, float y, int finger = 0)
 	{
 		if (Application.platform == RuntimePlatform.Android)
 		{
-			Pointer(x, y, true, false, false);
-			Pointer(x, y, false, false, true);
+			Pointer(x, y, true, false, finger);
+			Pointer(x, y, false, true, finger);
 		}
-		else Pointer(x, y, true, false, true);
+		else Pointer(x, y, true, true, finger);
 	}
 
-	public void Pointer(float x, float y, bool down, bool held, bool up)
+	/// <summary>One frame with the finger down (or moved, or lifted) at world (x, y).</summary>
+	public void Pointer(float x, float y, bool down, bool up, int finger = 0)
 	{
-		pointer = new Vector3(x, y);
-		Vector3 screen = new Vector3(x * 100f + 400f, y * 100f + 240f);
-		Input.SetPointer(screen, down, held, up);
+		pointers[finger] = new Vector3(x, y);
+		Input.SetPointer(finger, new Vector3(x * 100f + 400f, y * 100f + 240f), down, up);
 		Frame();
-		Input.SetPointer(screen, false, held || (down && !up), false);
 	}
 
 	public void Wait(float seconds)

@@ -35,5 +35,7 @@ public static class Program
 				Console.WriteLine("? " + line);
 			}
 		}
+		// At the end of input the player closes, and writes PlayerPrefs as the Unity player does.
+		if (!Engine.quitRequested) PlayerPrefs.Save();
 	}
 }

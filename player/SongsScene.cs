@@ -13,22 +13,9 @@ public static partial class Scenes
 	{
 		Camera();
 		SongsMainScript main = Script<SongsMainScript>("Songs");
-		SongsInterfaceScript songs = Script<SongsInterfaceScript>("Song List");
-		FilterSortInterfaceScript filter = Script<FilterSortInterfaceScript>("Filter Sort");
-		StatisticsInterfaceScript stats = Script<StatisticsInterfaceScript>("Statistics");
-		main.songsInterface = songs;
-		main.filterSortInterface = filter;
-		main.statisticsInterface = stats;
-		ButtonHighlightAnimation highlight = Sprite("Button Highlight", null, 3.7f, 0).gameObject.AddComponent<ButtonHighlightAnimation>();
-
-		Audio(songs.gameObject);
-		songs.gatePrefab = Gate;
-		songs.parentScript = main;
-		UnselectedController list = Script<UnselectedController>("Unselected", songs.gameObject, 0.8f, 0);
-		list.mainControl = main;
-		Animator(list.gameObject).AddClip("UnselectedAnimation1", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
-		Animator(list.gameObject).AddClip("UnselectedAnimation2", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
-		songs.unselectedPrefab = list;
+		// The tiles start before the list's script, whose Start highlights the cursor's tile.
+		UnselectedController list = Script<UnselectedController>("Unselected", null, 0.8f, 0);
+		UnselectedSongDisplay[] tiles = new UnselectedSongDisplay[12];
 		for (int i = 0; i < 12; i++)
 		{
 			UnselectedSongDisplay d = Script<UnselectedSongDisplay>("Slot " + i, list.gameObject, -1.6f + 1.6f * (i % 3), 3.18f - 2.2f * (i / 3));
@@ -41,8 +28,25 @@ public static partial class Scenes
 			d.diffColor = Blanks("slot" + i + " diff", 5);
 			d.plateKind = Blanks("slot" + i + " plate", 4);
 			d.ratingKind = Blanks("slot" + i + " rating", 10);
-			songs.songDisplay[i] = d;
+			tiles[i] = d;
 		}
+		SongsInterfaceScript songs = Script<SongsInterfaceScript>("Song List");
+		list.transform.SetParent(songs.transform);
+		songs.songDisplay = tiles;
+		FilterSortInterfaceScript filter = Script<FilterSortInterfaceScript>("Filter Sort");
+		StatisticsInterfaceScript stats = Script<StatisticsInterfaceScript>("Statistics");
+		main.songsInterface = songs;
+		main.filterSortInterface = filter;
+		main.statisticsInterface = stats;
+		ButtonHighlightAnimation highlight = Sprite("Button Highlight", null, 3.7f, 0).gameObject.AddComponent<ButtonHighlightAnimation>();
+
+		Audio(songs.gameObject);
+		songs.gatePrefab = Gate;
+		songs.parentScript = main;
+		list.mainControl = main;
+		Animator(list.gameObject).AddClip("UnselectedAnimation1", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+		Animator(list.gameObject).AddClip("UnselectedAnimation2", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+		songs.unselectedPrefab = list;
 		for (int i = 0; i < 3; i++) songs.loadingTextures[i] = Script<PendingTextures>("Loader " + i, songs.gameObject);
 		songs.selectSfx = Clip("select", 0.3f);
 		songs.pageSfx = Clip("page", 0.3f);

@@ -12,18 +12,9 @@ public static partial class Scenes
 	public static void Store()
 	{
 		Camera();
-		StoreMainScript store = Script<StoreMainScript>("Store");
-		GameObject go = store.gameObject;
-		Audio(go);
-		store.gatePrefab = Gate;
-		store.loadingTextures = Script<PendingTextures>("Loader", go);
-		UnselectedController2 list = Script<UnselectedController2>("Products", go, 0.8f, 0);
-		list.mainControl = store;
-		Animator(list.gameObject).AddClip("UnselectedAnimation1", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
-		Animator(list.gameObject).AddClip("UnselectedAnimation2", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
-		store.unselectedPrefab = list;
-		store.bgm = Audio(Obj("Store BGM"), Clip("store bgm", 60f), true, true);
-		store.preview = Audio(Obj("Preview"));
+		// The product slots start before the store's script, whose Start highlights the selected one.
+		UnselectedController2 list = Script<UnselectedController2>("Products", null, 0.8f, 0);
+		UnselectedProductDisplay[] slots = new UnselectedProductDisplay[4];
 		for (int i = 0; i < 4; i++)
 		{
 			UnselectedProductDisplay d = Script<UnselectedProductDisplay>("Product " + i, list.gameObject, 0.4f, 3.3f - 2.2f * i);
@@ -33,8 +24,22 @@ public static partial class Scenes
 			d.bg = Sprite("Picture", d.gameObject);
 			d.plate = Sprite("Plate", d.gameObject);
 			d.plateKind = Blanks("product " + i + " plate", 2);
-			store.prodDisplay[i] = d;
+			slots[i] = d;
 		}
+		StoreMainScript store = Script<StoreMainScript>("Store");
+		GameObject go = store.gameObject;
+		list.transform.SetParent(store.transform);
+		store.prodDisplay = slots;
+		Audio(go);
+		store.gatePrefab = Gate;
+		store.loadingTextures = Script<PendingTextures>("Loader", go);
+		list.mainControl = store;
+		Animator(list.gameObject).AddClip("UnselectedAnimation1", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+		Animator(list.gameObject).AddClip("UnselectedAnimation2", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+		store.unselectedPrefab = list;
+		store.bgm = Audio(Obj("Store BGM"), Clip("store bgm", 60f), true, true);
+		store.bgm.volume = 0.6f;
+		store.preview = Audio(Obj("Preview"));
 		store.jacket = Obj("Jacket", go, -2.6f, 0.5f).AddComponent<Image>();
 		store.dialogPrefab = Dialog;
 		store.decideSfx = Clip("decide", 0.3f);

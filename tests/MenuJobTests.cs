@@ -39,7 +39,7 @@ public class MenuJobTests
 			p.Relaunch(("s01_0_clear", 1));
 			p.ToMode();
 			Assert.Equal("CLEARED\n<size=30>1/21</size>", p.Text("Free Mode/Info"));
-			Assert.Equal("New here? Try the tutorial!", p.Text("Tutorial Hint Tag/Hint/Text"));
+			Assert.Equal("Tutorial", p.Text("Tutorial Hint Tag/Hint/Text"));
 			p.Run("tap -2 0.3", "wait 0.5");
 			Assert.Equal("ModeAnimation1", p.Find<ModeMainScript>().modes[0].GetComponent<Animator>().currentClip);
 			p.Run("tap -2 0.3", "wait 0.1");

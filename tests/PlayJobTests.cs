@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +12,7 @@ public class PlayJobTests
 	[Fact]
 	public void PlayByTouchJudgesEveryNoteKindAndOpensResult()
 	{
-		using (Play p = new Play())
+		using (Play p = new Play(RuntimePlatform.Android))
 		{
 			p.ToGame();
 			p.Until(1492).Run("tap -2.9 -0.1");
@@ -24,16 +25,20 @@ public class PlayJobTests
 			p.Until(4692).Run("press -1.7 -0.1").Until(5210).Run("release");
 			p.Until(5500).Run("press 3.5 -2").Until(5590).Run("drag 1.7 -1.1").Until(5620).Run("release");
 			p.Until(5900).Run("press -3.5 -2").Until(5990).Run("drag -0.5 -0.1").Until(6510).Run("release");
-			p.Until(6892).Run("tap -0.5 -0.1");
+			p.Until(6892).Run("press -0.5 -0.1", "press 0.5 0.1 1");
+			Assert.True(CrossPlatformInput.TouchHeld(0) && CrossPlatformInput.TouchDown(1));
+			p.Run("release", "release 1");
 			p.Until(8292);
 			Assert.Equal(new Vector3(0, 0), GameMainScript.knobPos[1]);
 			Assert.Equal(new Vector3(-3f, -1.4f), p.Find<GameMainScript>().knob[0].transform.position);
 			p.Run("tap 0 1.2");
-			Assert.Equal(9, Session.judgeCount[6]);
-			Assert.Equal(9, Session.maxCombo);
-			Assert.NotEqual("<size=50>0</size>", p.Text("Score/Score Text"));
+			Assert.Equal(10, Session.judgeCount[6]);
+			Assert.Equal(11, Session.maxCombo);
+			p.Until(15000);
+			string board = p.Text("Score/Score Text");
 			p.UntilScene("Result");
-			Assert.Equal(24, Session.judgeCount[0]);
+			Assert.Equal(23, Session.judgeCount[0]);
+			Assert.Equal(Session.totalScore.ToString(), Regex.Replace(board, "<[^>]*>", ""));
 			Assert.Equal(new Vector3(-1.7f, -0.1f), GameMainScript.knobPos[0]);
 		}
 	}

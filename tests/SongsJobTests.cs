@@ -15,6 +15,9 @@ public class SongsJobTests
 			p.ToSongs();
 			Assert.Equal("Morning Dial", p.Text("Song List/Selected/Name Box/Song Name"));
 			Assert.True(p.Find<SongsInterfaceScript>().preview.isPlaying);
+			p.Run("tap 2.4 0.98", "wait 0.2");
+			Assert.Equal(new[] { "Slot 5" }, Engine.Active<UnselectedSongDisplay>()
+				.Where(d => d.plate.sprite == d.plateKind[2] || d.plate.sprite == d.plateKind[3]).Select(d => d.name));
 			p.Run("press 0.8 -1", "drag 0.8 0.3", "release", "wait 0.5");
 			Assert.Equal(3, Session.songsPageCursor);
 			Assert.Equal("Velvet Signal", p.Text("Song List/Unselected/Slot 6/Name"));
@@ -77,6 +80,12 @@ public class SongsJobTests
 			Assert.InRange(Session.latency, -20, 20);
 			p.Run("tap -3 -2", "wait 0.5");
 			Assert.True(p.Find<SongsInterfaceScript>().interactable);
+			int calibrated = Session.latency;
+			p.Run("tap 3.7 -2.2").UntilScene("Mode");
+			p.Run("wait 3", "key escape", "wait 0.1", "tap -1 -0.8", "wait 2");
+			Assert.True(Engine.quitRequested);
+			p.Start();
+			Assert.Equal(calibrated, PlayerPrefs.GetInt("latency"));
 		}
 	}
 

@@ -74,7 +74,7 @@ namespace UnityEngine
 
 		internal static void RequestScene(string name) { pendingScene = name; }
 
-		/// <summary>Runs one frame: time, Starts, Updates, coroutines, animators, audio, then end of frame.</summary>
+		/// <summary>Runs one frame: time, Starts, Updates, coroutines, animators, audio, then end of frame (and PlayerPrefs written on a quit).</summary>
 		public static void Frame()
 		{
 			frameCount++;
@@ -104,6 +104,8 @@ namespace UnityEngine
 				LoadScene(name);
 			}
 			Input.EndFrame();
+			// The Unity player writes PlayerPrefs when it closes.
+			if (quitRequested) PlayerPrefs.Save();
 		}
 
 		static bool Live(Behaviour b) { return b.enabled && !b.destroyed && b.gameObject.activeInHierarchy && !b.gameObject.isPrefab; }

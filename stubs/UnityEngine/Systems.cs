@@ -33,39 +33,44 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static bool down, held, up;
-		static readonly List<Touch> touchList = new List<Touch>();
+		static readonly SortedDictionary<int, Touch> fingers = new SortedDictionary<int, Touch>();
 		public static Vector3 mousePosition { get; private set; }
 
-		internal static void Reset() { keysDown.Clear(); down = held = up = false; touchList.Clear(); mousePosition = Vector3.zero; }
+		internal static void Reset() { keysDown.Clear(); down = held = up = false; fingers.Clear(); mousePosition = Vector3.zero; }
 
 		/// <summary>Stand-in only: a key pressed in the coming frame.</summary>
 		public static void PressKey(KeyCode key) { keysDown.Add(key); }
 
 		/// <summary>
-		/// Stand-in only: the primary pointer for the coming frame in screen pixels, as mouse button 0
-		/// and as touch 0 (a press and release in one frame is a tap).
+		/// Stand-in only: a finger for the coming frame in screen pixels, as the touch with that
+		/// fingerId, held until its release; finger 0 is also mouse button 0 (a press and release
+		/// in one frame is a click).
 		/// </summary>
-		public static void SetPointer(Vector3 screenPos, bool pressed, bool holding, bool released)
+		public static void SetPointer(int finger, Vector3 screenPos, bool pressed, bool released)
 		{
-			mousePosition = screenPos;
-			down = pressed; held = holding; up = released;
-			touchList.Clear();
-			if (pressed || holding || released)
-			{
-				TouchPhase phase = pressed ? TouchPhase.Began : (released ? TouchPhase.Ended : TouchPhase.Moved);
-				touchList.Add(new Touch { fingerId = 0, position = screenPos, phase = phase });
-			}
+			if (finger == 0) { mousePosition = screenPos; down = pressed; held = !released; up = released; }
+			TouchPhase phase = released ? TouchPhase.Ended : (pressed ? TouchPhase.Began : TouchPhase.Moved);
+			fingers[finger] = new Touch { fingerId = finger, position = screenPos, phase = phase };
 		}
 
-		internal static void EndFrame() { keysDown.Clear(); down = up = false; touchList.Clear(); }
+		/// <summary>Released fingers lift; the others stay down, stationary.</summary>
+		internal static void EndFrame()
+		{
+			keysDown.Clear(); down = up = false;
+			foreach (Touch t in new List<Touch>(fingers.Values))
+			{
+				if (t.phase == TouchPhase.Ended) fingers.Remove(t.fingerId);
+				else fingers[t.fingerId] = new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary };
+			}
+		}
 
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButton(int button) { return button == 0 && (held || down); }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 		/// <summary>Only on the Android setting: the desktop player has no touches.</summary>
-		public static int touchCount { get { return Application.platform == RuntimePlatform.Android ? touchList.Count : 0; } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
+		public static int touchCount { get { return Application.platform == RuntimePlatform.Android ? fingers.Count : 0; } }
+		public static Touch GetTouch(int index) { return new List<Touch>(fingers.Values)[index]; }
 	}
 
 	public class Camera : Behaviour
@@ -105,7 +110,7 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
 		public static string persistentDataPath { get; internal set; } = ".";
 
-		/// <summary>Ends the host: it stops running frames.</summary>
+		/// <summary>Ends the host: the frame ends, PlayerPrefs are written and no more frames run.</summary>
 		public static void Quit() { Engine.quitRequested = true; }
 
 		/// <summary>The renderer's stand-in: writes a blank image of that name under persistentDataPath.</summary>
