@@ -33,7 +33,7 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static bool down, held, up;
-		static readonly SortedDictionary<int, Touch> fingers = new SortedDictionary<int, Touch>();
+		static readonly SortedList<int, Touch> fingers = new SortedList<int, Touch>();
 		public static Vector3 mousePosition { get; private set; }
 
 		internal static void Reset() { keysDown.Clear(); down = held = up = false; fingers.Clear(); mousePosition = Vector3.zero; }
@@ -57,9 +57,10 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			keysDown.Clear(); down = up = false;
-			foreach (Touch t in new List<Touch>(fingers.Values))
+			for (int i = fingers.Count - 1; i >= 0; i--)
 			{
-				if (t.phase == TouchPhase.Ended) fingers.Remove(t.fingerId);
+				Touch t = fingers.Values[i];
+				if (t.phase == TouchPhase.Ended) fingers.RemoveAt(i);
 				else fingers[t.fingerId] = new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary };
 			}
 		}
@@ -70,7 +71,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 		/// <summary>Only on the Android setting: the desktop player has no touches.</summary>
 		public static int touchCount { get { return Application.platform == RuntimePlatform.Android ? fingers.Count : 0; } }
-		public static Touch GetTouch(int index) { return new List<Touch>(fingers.Values)[index]; }
+		public static Touch GetTouch(int index) { return fingers.Values[index]; }
 	}
 
 	public class Camera : Behaviour
