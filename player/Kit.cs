@@ -91,6 +91,16 @@ public static class Kit
 		Animator(go).AddClip(name + "2", 0.3f).Event(0.3f, "AnimationEnd2");
 	}
 
+	/// <summary>
+	/// A song or product list's two page-turn clips of 0.3 s, UnselectedAnimation1 and 2: ChangeData
+	/// half way, AnimationEnd at the end.
+	/// </summary>
+	public static void ListClips(GameObject go)
+	{
+		Animator(go).AddClip("UnselectedAnimation1", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+		Animator(go).AddClip("UnselectedAnimation2", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+	}
+
 	public static GameObject Prefab(GameObject go)
 	{
 		return Engine.MarkPrefab(go);

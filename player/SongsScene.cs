@@ -44,8 +44,7 @@ public static partial class Scenes
 		songs.gatePrefab = Gate;
 		songs.parentScript = main;
 		list.mainControl = main;
-		Animator(list.gameObject).AddClip("UnselectedAnimation1", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
-		Animator(list.gameObject).AddClip("UnselectedAnimation2", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+		ListClips(list.gameObject);
 		songs.unselectedPrefab = list;
 		for (int i = 0; i < 3; i++) songs.loadingTextures[i] = Script<PendingTextures>("Loader " + i, songs.gameObject);
 		songs.selectSfx = Clip("select", 0.3f);

@@ -34,8 +34,7 @@ public static partial class Scenes
 		store.gatePrefab = Gate;
 		store.loadingTextures = Script<PendingTextures>("Loader", go);
 		list.mainControl = store;
-		Animator(list.gameObject).AddClip("UnselectedAnimation1", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
-		Animator(list.gameObject).AddClip("UnselectedAnimation2", 0.3f).Event(0.15f, "ChangeData").Event(0.3f, "AnimationEnd");
+		ListClips(list.gameObject);
 		store.unselectedPrefab = list;
 		store.bgm = Audio(Obj("Store BGM"), Clip("store bgm", 60f), true, true);
 		store.bgm.volume = 0.6f;
