@@ -78,8 +78,7 @@ public static partial class Scenes
 		f.scoreboard = Script<ScoreController>("Score", null, 2.4f, 2.1f);
 		f.scoreboard.scoreText = Text("Score Text", f.scoreboard.gameObject, 0, 0, 60);
 		f.scoreboard.accurText = Text("Accuracy Text", f.scoreboard.gameObject, 0, -0.4f, 36);
-		// lerp reaches 1 before AnimationEnd, so the board's last write shows the new totals.
-		Anim(f.scoreboard.gameObject, "ScoreAnimation", 0.3f).Curve("lerp", 0f, 0.25f);
+		Anim(f.scoreboard.gameObject, "ScoreAnimation", 0.3f).Curve("lerp", 0f, 0.3f);
 		f.songName = Text("Song Name", null, -2f, 2.2f, 24);
 		f.diff = Text("Difficulty", null, -2f, 1.9f, 18);
 		f.level = Text("Level", null, -1f, 1.9f, 18);

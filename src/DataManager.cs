@@ -465,7 +465,7 @@ public class DataManager : MonoBehaviour {
 				songData[i].artist = baseNode[i].ChildNodes[4].ChildNodes[0].InnerText;
 			}
 			for(int j=0;j<2;j++){
-				songData[i].bpm[j] = System.Single.Parse(baseNode[i].ChildNodes[5].ChildNodes[j].InnerText);
+				songData[i].bpm[j] = System.Single.Parse(baseNode[i].ChildNodes[5].ChildNodes[j].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			// Saved records use keys of the form id_difficulty_field, such as "abc_2_score".
 			for(int j=0;j<5;j++){ //if there are less than 5 difficulties, the unmentioned difficulties will default to zero
@@ -482,7 +482,7 @@ public class DataManager : MonoBehaviour {
 			songData[i].vibrate = new bgVibrationData[baseNode[i].ChildNodes[7].ChildNodes.Count];
 			for(int j=0;j<baseNode[i].ChildNodes[7].ChildNodes.Count;j++){
 				songData[i].vibrate[j] = new bgVibrationData();
-				songData[i].vibrate[j].bpm = System.Single.Parse(baseNode[i].ChildNodes[7].ChildNodes[j].Attributes["bpm"].InnerText);
+				songData[i].vibrate[j].bpm = System.Single.Parse(baseNode[i].ChildNodes[7].ChildNodes[j].Attributes["bpm"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				songData[i].vibrate[j].start = System.Int32.Parse(baseNode[i].ChildNodes[7].ChildNodes[j].Attributes["start"].InnerText);
 			}
 			songData[i].unlocked = (PlayerPrefs.GetInt(songData[i].songID+"_unlocked",0) == 1 || songData[i].pack == "default");

@@ -19,7 +19,7 @@ public class FBUnityAdapter : MonoBehaviour
 
 	public static void FBInit()
 	{
-		FBReady = false;
+		FBReady = FB.IsInitialized;
 		if (!FB.IsInitialized)
 		{
 			FB.Init(InitListener, onHide);

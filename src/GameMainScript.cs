@@ -759,12 +759,14 @@ public class GameMainScript : MonoBehaviour
 						if(notes[headCursor].holdLength == 0)
 						{
 							notes[headCursor].prefab = AcquireFromPool(s_clickPool);
-							notes[headCursor].prefab.transform.Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
+							if(notes[headCursor].prefab != null)
+								notes[headCursor].prefab.transform.Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
 						}
 						else
 						{
 							notes[headCursor].prefab = AcquireFromPool(s_holdPool);
-							notes[headCursor].prefab.transform.Find("sclick").Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
+							if(notes[headCursor].prefab != null)
+								notes[headCursor].prefab.transform.Find("sclick").Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
 						}
 						break;
 					case 1:
@@ -775,19 +777,22 @@ public class GameMainScript : MonoBehaviour
 						else
 						{
 							notes[headCursor].prefab = AcquireFromPool(c_holdPool);
-							notes[headCursor].prefab.transform.Find("choldbase").GetComponentInChildren<SpriteRenderer>().sprite = c_baseSprite[notes[headCursor].knob];
+							if(notes[headCursor].prefab != null)
+								notes[headCursor].prefab.transform.Find("choldbase").GetComponentInChildren<SpriteRenderer>().sprite = c_baseSprite[notes[headCursor].knob];
 						}
 						break;
 					case 2:
 						if(notes[headCursor].holdLength == 0)
 						{
 							notes[headCursor].prefab = AcquireFromPool(dragPool);
-							notes[headCursor].prefab.transform.Find("drag").gameObject.GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
+							if(notes[headCursor].prefab != null)
+								notes[headCursor].prefab.transform.Find("drag").gameObject.GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
 						}
 						else
 						{
 							notes[headCursor].prefab = AcquireFromPool(d_holdPool);
-							notes[headCursor].prefab.transform.Find("drag").Find("drag").GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
+							if(notes[headCursor].prefab != null)
+								notes[headCursor].prefab.transform.Find("drag").Find("drag").GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
 						}
 						break;
 				}
@@ -949,7 +954,7 @@ public class GameMainScript : MonoBehaviour
 				Instantiate(pausePopup);
 			}
 		}
-		else if(CrossPlatformInput.touchCount > 0)
+		else if(CrossPlatformInput.touchCount > 0 && gameStatus == 1)
 		{
 			for(int i = 0; i < 16; i++)
 			{

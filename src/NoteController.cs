@@ -20,6 +20,7 @@ public class NoteController : MonoBehaviour {
 	public Color presetColor;
 
 	public void ForceUpdatePosition() {
+		knobPos = GameMainScript.knobPos[note.knob];
 		if (note.type == 1) {
 			float scale = 0f;
 			// Before start time the centre note grows from 0.5 to 1 over 100000 / centerSpeed ms,
@@ -96,7 +97,7 @@ public class NoteController : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		// knobPos is refreshed here, so ForceUpdatePosition uses the last position seen by Update.
+		// knobPos is refreshed here each frame, and in ForceUpdatePosition.
 		if (shouldRender && GameMainScript.gameStatus == 1 && note != null) {
 			knobPos = GameMainScript.knobPos[note.knob];
 			if (note.hintSector != null) {

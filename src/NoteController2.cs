@@ -23,6 +23,7 @@ public class NoteController2 : MonoBehaviour
     {
         // Requires note to be set; unlike Update it ignores gameStatus and shouldRender and never
         // changes colours.
+        this.knobPos = TutorialMainScript.knobPos[note.knob]; // 获取旋钮位置
         if (note.type == 1) // 中心属性音符
         {
             float size = 0f; // 计算缩放大小

@@ -49,7 +49,8 @@ public class ScoreController : MonoBehaviour {
 			lerpValue_score = Mathf.FloorToInt(Mathf.Lerp(oldValue_score, targetValue_score, lerp));
 		}
 
-		// Text is written only while the animation runs; AnimationEnd stops further writes.
+		// Text is written only while the animation runs; AnimationEnd writes the targets and stops
+		// further writes.
 		if (needsUpdate) {
 			DataManager.SetScoreText (scoreText, lerpValue_score);
 			DataManager.SetAccuracyText (accurText, lerpValue_accur);
@@ -59,5 +60,7 @@ public class ScoreController : MonoBehaviour {
 	void AnimationEnd() {
 		GetComponent<Animator> ().speed = 0f;
 		needsUpdate = false;
+		DataManager.SetScoreText (scoreText, targetValue_score);
+		DataManager.SetAccuracyText (accurText, targetValue_accur);
 	}
 }

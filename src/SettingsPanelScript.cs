@@ -383,9 +383,8 @@ public class SettingsPanelScript : InteractableInterface {
 			} else if (Session.latency > 500) {
 				Session.latency = 500;
 			}
-			// No PlayerPrefs.Save here, so the value is only written when PlayerPrefs is next
-			// saved.
 			PlayerPrefs.SetInt ("latency", Session.latency);
+			PlayerPrefs.Save ();
 		}
 		latencyHint.text = DataManager.LocaleString ("setlatencyhint");
 		latency.text = (Session.latency > 0 ? "+" : string.Empty) + Session.latency.ToString () + "ms";

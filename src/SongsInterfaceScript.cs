@@ -349,6 +349,7 @@ public class SongsInterfaceScript : InteractableInterface
                             if((touchWorldPos - touchDownPos).y >= 1.2f)
                             {
                                 changedCursor = true;
+                                touchDownPos.y = touchWorldPos.y;
                                 
                                 // Going down needs at least one song beyond the six shown.
                                 if(Session.songsPageCursor + 6 < DataManager.numAvailSongs)
@@ -363,6 +364,7 @@ public class SongsInterfaceScript : InteractableInterface
                             else if((touchWorldPos - touchDownPos).y <= -1.2f)
                             {
                                 changedCursor = true;
+                                touchDownPos.y = touchWorldPos.y;
                                 
                                 if(Session.songsPageCursor - 3 >= 0)
                                 {

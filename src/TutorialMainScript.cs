@@ -656,25 +656,25 @@ public class TutorialMainScript : MonoBehaviour
                 if(notes[headCursor].type==0){
                     if(notes[headCursor].holdLength==0){
                         notes[headCursor].prefab = AcquireFromPool(s_clickPool);
-                        notes[headCursor].prefab.transform.Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
+                        if(notes[headCursor].prefab!=null) notes[headCursor].prefab.transform.Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
                     }else{
                         notes[headCursor].prefab = AcquireFromPool(s_holdPool);
-                        notes[headCursor].prefab.transform.Find("sclick").Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
+                        if(notes[headCursor].prefab!=null) notes[headCursor].prefab.transform.Find("sclick").Find("sclick").GetComponent<SpriteRenderer>().sprite = s_clickSprite[notes[headCursor].knob];
                     }
                 }else if(notes[headCursor].type==1){
                     if(notes[headCursor].holdLength==0){
                         notes[headCursor].prefab = AcquireFromPool(c_clickPool);
                     }else{
                         notes[headCursor].prefab = AcquireFromPool(c_holdPool);
-                        notes[headCursor].prefab.transform.Find("choldbase").GetComponentInChildren<SpriteRenderer>().sprite = c_baseSprite[notes[headCursor].knob];
+                        if(notes[headCursor].prefab!=null) notes[headCursor].prefab.transform.Find("choldbase").GetComponentInChildren<SpriteRenderer>().sprite = c_baseSprite[notes[headCursor].knob];
                     }
                 }else if(notes[headCursor].type==2){
                     if(notes[headCursor].holdLength==0){
                         notes[headCursor].prefab = AcquireFromPool(dragPool);
-                        notes[headCursor].prefab.transform.Find("drag").gameObject.GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
+                        if(notes[headCursor].prefab!=null) notes[headCursor].prefab.transform.Find("drag").gameObject.GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
                     }else{
                         notes[headCursor].prefab = AcquireFromPool(d_holdPool);
-                        notes[headCursor].prefab.transform.Find("drag").Find("drag").GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
+                        if(notes[headCursor].prefab!=null) notes[headCursor].prefab.transform.Find("drag").Find("drag").GetComponent<SpriteRenderer>().sprite = dragSprite[notes[headCursor].knob];
                     }
                 }
                 // Status becomes 0 even without an object, so the note can still be judged or

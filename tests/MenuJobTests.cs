@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -17,6 +18,24 @@ public class MenuJobTests
 			Assert.Equal("TAP TO START", p.Text("Title Animation/Title Canvas/Click To Start"));
 			Assert.Null(GameObject.Find("TitleGate(Clone)"));
 		}
+	}
+
+	[Fact]
+	public void StartReadsFractionalTemposWhateverTheCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			using (Play p = new Play())
+			{
+				p.Run("wait 0.1");
+				DataManager.SongData s02 = DataManager.songData[DataManager.FindSongFromID("s02")];
+				Assert.Equal(127.5f, s02.bpm[0]);
+				Assert.Equal(127.5f, s02.vibrate[0].bpm);
+			}
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]

@@ -95,6 +95,17 @@ public class PlayJobTests
 	}
 
 	[Fact]
+	public void HoldReleasedDuringPauseIsStillJudged()
+	{
+		using (Play p = new Play())
+		{
+			p.ToGame().Until(2492).Run("press -1.7 1.1", "wait 0.1", "key escape", "wait 0.5", "release", "tap -1.6 0");
+			p.Until(3100);
+			Assert.Equal(1, Session.judgeCount[6]);
+		}
+	}
+
+	[Fact]
 	public void RestartIsRefusedForAChartNotYetOwned()
 	{
 		using (Play p = new Play())

@@ -37,6 +37,19 @@ public class SongsJobTests
 	}
 
 	[Fact]
+	public void HeldDragPagesOneRowPerMove()
+	{
+		using (Play p = new Play())
+		{
+			p.Relaunch(("cond1_unlocked", 1), ("roul1_unlocked", 1), ("share1_unlocked", 1));
+			p.ToSongs().Run("press 0.8 -1", "drag 0.8 0.3", "wait 1");
+			Assert.Equal(3, Session.songsPageCursor);
+			p.Run("drag 0.8 1.6", "wait 1", "release");
+			Assert.Equal(6, Session.songsPageCursor);
+		}
+	}
+
+	[Fact]
 	public void SongWithEcsUnlockedOffersFourCharts()
 	{
 		using (Play p = new Play())
@@ -81,9 +94,7 @@ public class SongsJobTests
 			p.Run("tap -3 -2", "wait 0.5");
 			Assert.True(p.Find<SongsInterfaceScript>().interactable);
 			int calibrated = Session.latency;
-			p.Run("tap 3.7 -2.2").UntilScene("Mode");
-			p.Run("wait 3", "key escape", "wait 0.1", "tap -1 -0.8", "wait 2");
-			Assert.True(Engine.quitRequested);
+			// Launched again with no quit and no later save, as after a crash.
 			p.Start();
 			Assert.Equal(calibrated, PlayerPrefs.GetInt("latency"));
 		}
