@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 6: start, title, mode select, flip screen, quit, credits.</summary>
+/// <summary>Start, title, mode select, flip screen, quit, credits.</summary>
 public class MenuJobTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 11 to 18: play, hazard, auto, pause, result, lucky draw, screenshot, share.</summary>
+/// <summary>Play, hazard, auto, pause, result, lucky draw, screenshot, share.</summary>
 public class PlayJobTests
 {
 	static DataManager.SongData Song(string id) { return DataManager.songData[DataManager.FindSongFromID(id)]; }

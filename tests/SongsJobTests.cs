@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7 to 10: song select, settings, filter and sort, statistics.</summary>
+/// <summary>Song select, settings, filter and sort, statistics.</summary>
 public class SongsJobTests
 {
 	static string[] ShownIds() { return DataManager.showSongList.Select(i => DataManager.songData[i].songID).ToArray(); }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Jobs 19 to 21: store, buy, restore.</summary>
+/// <summary>Store, buy, restore.</summary>
 public class StoreJobTests
 {
 	static Play ToStore(Play p) { return p.ToMode().Run("tap 2.3 -2.1", "wait 2"); }

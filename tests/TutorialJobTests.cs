@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 22: the tutorial.</summary>
+/// <summary>The tutorial.</summary>
 public class TutorialJobTests
 {
 	static Play ToTutorial(Play p) { return p.ToMode().Run("tap 3 -2.1").UntilScene("Tutorial"); }
