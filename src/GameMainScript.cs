@@ -1293,7 +1293,7 @@ public class GameMainScript : MonoBehaviour
 			{
 				// Converts the finger offset to a clockwise angle measured from straight up: up is
 				// 0, right is 90, down is 180, left is 270.
-				float fingerAngle = 90.0f - 57.29578f * Mathf.Atan2(distY, distX); // = 90-Rad2Deg*Atan2
+				float fingerAngle = 90.0f - Mathf.Rad2Deg * Mathf.Atan2(distY, distX);
 				if(fingerAngle < 0)
 				{
 					fingerAngle += 360.0f;
@@ -1327,7 +1327,7 @@ public class GameMainScript : MonoBehaviour
 			distance = Mathf.Sqrt(distX * distX + distY * distY);
 			if(distance <= 1.8f) // inside
 			{
-				float fingerAngle = 90.0f - 57.29578f * Mathf.Atan2(distY, distX); // = 90-Rad2Deg*Atan2
+				float fingerAngle = 90.0f - Mathf.Rad2Deg * Mathf.Atan2(distY, distX);
 				if(fingerAngle < 0)
 				{
 					fingerAngle += 360.0f;

@@ -1015,9 +1015,9 @@ public class TutorialMainScript : MonoBehaviour
             if(dist>=1.8f){
                 return false;
             }else{
-                // Angle in degrees measured clockwise from straight up (57.29578 is degrees per
-                // radian). A point directly right of the knob gives 90.
-                float angle = 90 - 57.29578f*Mathf.Atan2(relativeY, relativeX);
+                // Angle in degrees measured clockwise from straight up. A point directly right of
+                // the knob gives 90.
+                float angle = 90 - Mathf.Rad2Deg*Mathf.Atan2(relativeY, relativeX);
                 if(angle<0) angle+=360;
                 float angleDiff = Mathf.Abs(angle-note.angle);
                 // Uses the shorter way round, so angles 350 and 10 differ by 20.
@@ -1043,7 +1043,7 @@ public class TutorialMainScript : MonoBehaviour
             relativeY = pos.y - knobPos[k].y;
             dist = Mathf.Sqrt(relativeX*relativeX + relativeY*relativeY);
             if(dist <= 1.8f){
-                float angle = 90 - 57.29578f*Mathf.Atan2(relativeY, relativeX);
+                float angle = 90 - Mathf.Rad2Deg*Mathf.Atan2(relativeY, relativeX);
                 if(angle<0) angle+=360;
                 knob[k].HardRotate(angle);
             }
