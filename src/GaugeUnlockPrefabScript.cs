@@ -43,7 +43,7 @@ public class GaugeUnlockPrefabScript : MonoBehaviour {
 		if (gaugeValue != originalGaugeValue) {
 			float tempValue = Mathf.Lerp(startValue, stopValue, gaugeValue);
 			// Capped at full width; max must be non-zero or the scale is infinite or NaN.
-			float tempScale = tempValue / (float)maxValue;
+			float tempScale = tempValue / maxValue;
 			if (tempScale > 1)
 				tempScale = 1;
 			gauge.transform.localScale = (tempScale == 1) ? Vector3.one : new Vector3 (tempScale, 1f, 1f);

@@ -78,7 +78,7 @@ public class NoteController : MonoBehaviour {
 		}
 
 		if (note.type != 1) {
-			gameObject.transform.localEulerAngles = new Vector3 (0f, 0f, -(float)note.angle);
+			gameObject.transform.localEulerAngles = new Vector3 (0f, 0f, -note.angle);
 
 			// Note angles run clockwise from straight up, so 90 - angle turns them into the
 			// standard math angle for cos and sin.
@@ -102,7 +102,7 @@ public class NoteController : MonoBehaviour {
 			knobPos = GameMainScript.knobPos[note.knob];
 			if (note.hintSector != null) {
 				if (!hintSectorSet) {
-					note.hintSector.transform.localEulerAngles = new Vector3 (0f, 0f, -(float)note.angle);
+					note.hintSector.transform.localEulerAngles = new Vector3 (0f, 0f, -note.angle);
 					hintSector = note.hintSector.GetComponentInChildren<SpriteRenderer> ();
 					hintSectorSet = true;
 				}
@@ -152,7 +152,7 @@ public class NoteController : MonoBehaviour {
 					if (spr.name == "holdbridgebase")
 						spr.color = presetColor;
 					else
-						spr.color = new Color (1f, 1f, 1f, 1f);
+						spr.color = Color.white;
 				}
 				if (note.type == 1) {
 					// Remaining fraction of the hold; holdLength must be non-zero here or the
@@ -203,7 +203,7 @@ public class NoteController : MonoBehaviour {
 						// opaque; in the farther half alpha ramps from 0 to 1.
 						if (note.startTime - GameMainScript.trackTime < 50000 / Session.centerSpeed) {
 							foreach (var spr in list) {
-								spr.color = new Color (1f, 1f, 1f, 1f);
+								spr.color = Color.white;
 							}
 						} else {
 							foreach (var spr in list) {
@@ -232,7 +232,7 @@ public class NoteController : MonoBehaviour {
 
 						SpriteRenderer[] list = GetComponentsInChildren<SpriteRenderer>();
 						foreach (var spr in list) {
-							spr.color = new Color (1f, 1f, 1f, 1f);
+							spr.color = Color.white;
 						}
 					} else if (GameMainScript.trackTime >= note.startTime - 1000) {
 						distance = 0.912f + (note.startTime - GameMainScript.trackTime) * Session.sideSpeed / 100000f;

@@ -197,7 +197,7 @@ public class NoteController2 : MonoBehaviour
                     }
                     else // 反馈原色
                     {
-                        spr.color = new Color(1f, 1f, 1f, 1f);
+                        spr.color = Color.white;
                     }
                 }
                 if (note.type == 1) // 中心音符
@@ -309,7 +309,7 @@ public class NoteController2 : MonoBehaviour
                         foreach (SpriteRenderer spr in renderers)
                         {
                             // Side notes are fully opaque within 500 ms of startTime.
-                            spr.color = new Color(1f, 1f, 1f, 1f); // 设置颜色
+                            spr.color = Color.white; // 设置颜色
                         }
                     }
                     else if (TutorialMainScript.trackTime >= note.startTime - 1000)

@@ -255,7 +255,7 @@ public class SongsInterfaceScript : InteractableInterface
     {
         settingLabel.text = DataManager.LocaleString("settings");
         alpha0 = new Color(1, 1, 1, 0);
-        alpha1 = new Color(1, 1, 1, 1);
+        alpha1 = Color.white;
 
         // If the saved filter leaves no songs, the list is rebuilt with filter 0 and that filter
         // is saved, so the page never opens empty.

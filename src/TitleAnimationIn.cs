@@ -10,7 +10,6 @@ public class TitleAnimationIn : MonoBehaviour
 	public SpriteRenderer startgame; // 点击开始
 	public AudioSource title; // 标题背景音乐
 	public AudioClip titleGoIn; // 进标题音效
-	private Color color1111 = new Color(1, 1, 1, 1); // 白色
 	
 	/// <summary>
 	/// 初始化。
@@ -35,7 +34,7 @@ public class TitleAnimationIn : MonoBehaviour
 	private void AnimationStart()
 	{
 		// PlayClipAtPoint plays through a temporary object, independent of the title AudioSource.
-		AudioSource.PlayClipAtPoint(titleGoIn, new Vector3(0, 0, 0)); // 播放进标题音效
+		AudioSource.PlayClipAtPoint(titleGoIn, Vector3.zero); // 播放进标题音效
 	}
 
 	/// <summary>
@@ -46,7 +45,7 @@ public class TitleAnimationIn : MonoBehaviour
 		this.title.Play(); // 播放标题背景音乐
 		// Sets the fully visible end state directly, whatever values the clip ended on.
 		this.titleCanvas.alpha = 1f; // 设置不透明度
-		this.cq.color = color1111; // 设置颜色
-		this.startgame.color = color1111; // 设置颜色
+		this.cq.color = Color.white; // 设置颜色
+		this.startgame.color = Color.white; // 设置颜色
 	}
 }
