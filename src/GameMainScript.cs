@@ -850,18 +850,18 @@ public class GameMainScript : MonoBehaviour
 						}
 						// Looks for the next note on the same dial. If that note is a drag, the
 						// dial turns smoothly toward its angle so that auto play follows it.
-						int prevType = -1, prevIndex = -1;
-						for(int j = i + 1; j < totalNotes && prevType == -1; j++)
+						int nextType = -1, nextIndex = -1;
+						for(int j = i + 1; j < totalNotes && nextType == -1; j++)
 						{
 							if(notes[j].knob == notes[i].knob)
 							{
-								prevType = notes[j].type;
-								prevIndex = j;
+								nextType = notes[j].type;
+								nextIndex = j;
 							}
 						}
-						if(prevType == 2)
+						if(nextType == 2)
 						{
-							knob[notes[i].knob].StartSmoothRotate(notes[prevIndex].angle, notes[prevIndex].startTime);
+							knob[notes[i].knob].StartSmoothRotate(notes[nextIndex].angle, notes[nextIndex].startTime);
 						}
 					}
 					if(notes[i].hintSector != null)
@@ -925,18 +925,18 @@ public class GameMainScript : MonoBehaviour
 					{
 						tailCursor++;
 					}
-					int prevType = -1, prevIndex = -1;
-						for(int j = i + 1; j < totalNotes && prevType == -1; j++)
+					int nextType = -1, nextIndex = -1;
+						for(int j = i + 1; j < totalNotes && nextType == -1; j++)
 						{
 							if(notes[j].knob == notes[i].knob)
 							{
-								prevType = notes[j].type;
-								prevIndex = j;
+								nextType = notes[j].type;
+								nextIndex = j;
 							}
 						}
-						if(prevType == 2)
+						if(nextType == 2)
 						{
-							knob[notes[i].knob].StartSmoothRotate(notes[prevIndex].angle, notes[prevIndex].startTime);
+							knob[notes[i].knob].StartSmoothRotate(notes[nextIndex].angle, notes[nextIndex].startTime);
 						}
 				}
 			}

@@ -175,15 +175,15 @@ public class TutorialMainScript : MonoBehaviour
 
         tutorialMsg = new List<string>();
 
-        var tempAchts = new List<int>();
-        var tempAchtTimes = new List<int>();
-        var tempRadians = new List<int>();
-        var tempDragHolds = new List<int>();
-        var tempSideHolds = new List<int>();
-        var tempSideHoldTimes = new List<int>();
-        var tempCenterHolds = new List<int>();
-        var tempCenterHoldTimes = new List<int>();
-        var tempCenterClicks = new List<int>();
+        var toS_clickPool = new List<int>();
+        var toHintSectorPool = new List<int>();
+        var toDragPool = new List<int>();
+        var toD_holdPool = new List<int>();
+        var toS_holdPool = new List<int>();
+        var toS_judgeEffectPool = new List<int>();
+        var toC_holdPool = new List<int>();
+        var toC_judgeEffectPool = new List<int>();
+        var toC_clickPool = new List<int>();
         
         hintSectorPoolSize=0; s_clickPoolSize=0; c_clickPoolSize=0; dragPoolSize=0;
         s_holdPoolSize=0; c_holdPoolSize=0; d_holdPoolSize=0;
@@ -234,7 +234,7 @@ public class TutorialMainScript : MonoBehaviour
         }
 
         for(int c=0; c<3; c++) centerHintTimings[c] = new List<int>();
-        int fluid = -1, stableTime = -1;
+        int simulStart = -1, prevStart = -1;
         int[] lastNoteOnKnob = {-1,-1,-1};
         for(int n=0; n<totalNotes; n++){
             // Note lines are tab-separated as time, knob, type code, angle and hold length. A type
@@ -251,12 +251,12 @@ public class TutorialMainScript : MonoBehaviour
 
             // Runs of consecutive notes that share a start time are flagged as simultaneous. A run
             // is closed when the time changes, so the last run is handled after the loop.
-            if(System.Int32.Parse(lineSep[0]) != stableTime){
-                if(n-fluid > 1 && fluid!=-1){
-                    for(int t=fluid; t<n; t++) notes[t].simul=true;
+            if(System.Int32.Parse(lineSep[0]) != prevStart){
+                if(n-simulStart > 1 && simulStart!=-1){
+                    for(int t=simulStart; t<n; t++) notes[t].simul=true;
                 }
-                stableTime = System.Int32.Parse(lineSep[0]);
-                fluid = n;
+                prevStart = System.Int32.Parse(lineSep[0]);
+                simulStart = n;
             }
 
             if(typeInt==1){
@@ -270,8 +270,8 @@ public class TutorialMainScript : MonoBehaviour
             }
         }
         // Closes the final run of equal start times, which the loop above never closes.
-        if(fluid<totalNotes-1){
-            for(int t=fluid; t<totalNotes; t++) notes[t].simul=true;
+        if(simulStart<totalNotes-1){
+            for(int t=simulStart; t<totalNotes; t++) notes[t].simul=true;
         }
 
         graHintCursor = 0;
@@ -297,81 +297,81 @@ public class TutorialMainScript : MonoBehaviour
                     // center click or a side or drag hold, and 400 for a center hold.
                     totalAchts += 100;
                     poolIndex=0;
-                    while(poolIndex < tempAchts.Count){
-                        if(tempAchts[poolIndex]<notes[n].startTime-1200){
-                            tempAchts.RemoveAt(poolIndex);
+                    while(poolIndex < toS_clickPool.Count){
+                        if(toS_clickPool[poolIndex]<notes[n].startTime-1200){
+                            toS_clickPool.RemoveAt(poolIndex);
                         }else{
                             poolIndex++;
                         }
                     }
-                    tempAchts.Add(notes[n].startTime + 600);
-                    if(s_clickPoolSize < tempAchts.Count) s_clickPoolSize = tempAchts.Count;
+                    toS_clickPool.Add(notes[n].startTime + 600);
+                    if(s_clickPoolSize < toS_clickPool.Count) s_clickPoolSize = toS_clickPool.Count;
                 }else{
                     totalAchts += 200;
                     poolIndex=0;
-                    while(poolIndex < tempSideHolds.Count){
-                        if(tempSideHolds[poolIndex]<notes[n].startTime-1200){
-                            tempSideHolds.RemoveAt(poolIndex);
+                    while(poolIndex < toS_holdPool.Count){
+                        if(toS_holdPool[poolIndex]<notes[n].startTime-1200){
+                            toS_holdPool.RemoveAt(poolIndex);
                         }else{
                             poolIndex++;
                         }
                     }
                     // Holds shorter than 400 ms are reserved as if 400 ms long, plus 200 ms of
                     // margin.
-                    tempSideHolds.Add(notes[n].startTime+(notes[n].holdLength<400 ? 400 : notes[n].holdLength) + 200);
-                    if(s_holdPoolSize < tempSideHolds.Count) s_holdPoolSize = tempSideHolds.Count;
+                    toS_holdPool.Add(notes[n].startTime+(notes[n].holdLength<400 ? 400 : notes[n].holdLength) + 200);
+                    if(s_holdPoolSize < toS_holdPool.Count) s_holdPoolSize = toS_holdPool.Count;
                 }
             }else if(notes[n].type==1){
                 if(notes[n].holdLength==0){
                     totalAchts += 200;
                     poolIndex=0;
-                    while(poolIndex < tempCenterClicks.Count){
-                        if(tempCenterClicks[poolIndex]<notes[n].startTime-1200){
-                            tempCenterClicks.RemoveAt(poolIndex);
+                    while(poolIndex < toC_clickPool.Count){
+                        if(toC_clickPool[poolIndex]<notes[n].startTime-1200){
+                            toC_clickPool.RemoveAt(poolIndex);
                         }else{
                             poolIndex++;
                         }
                     }
-                    tempCenterClicks.Add(notes[n].startTime + 600);
-                    if(c_clickPoolSize < tempCenterClicks.Count) c_clickPoolSize = tempCenterClicks.Count;
+                    toC_clickPool.Add(notes[n].startTime + 600);
+                    if(c_clickPoolSize < toC_clickPool.Count) c_clickPoolSize = toC_clickPool.Count;
                 }else{
                     totalAchts += 400;
                     poolIndex=0;
-                    while(poolIndex < tempCenterHolds.Count){
-                        if(tempCenterHolds[poolIndex]<notes[n].startTime-1200){
-                            tempCenterHolds.RemoveAt(poolIndex);
+                    while(poolIndex < toC_holdPool.Count){
+                        if(toC_holdPool[poolIndex]<notes[n].startTime-1200){
+                            toC_holdPool.RemoveAt(poolIndex);
                         }else{
                             poolIndex++;
                         }
                     }
-                    tempCenterHolds.Add(notes[n].startTime+(notes[n].holdLength<400 ? 400 : notes[n].holdLength) + 200);
-                    if(c_holdPoolSize < tempCenterHolds.Count) c_holdPoolSize = tempCenterHolds.Count;
+                    toC_holdPool.Add(notes[n].startTime+(notes[n].holdLength<400 ? 400 : notes[n].holdLength) + 200);
+                    if(c_holdPoolSize < toC_holdPool.Count) c_holdPoolSize = toC_holdPool.Count;
                 }
             }else if(notes[n].type==2){
                 if(notes[n].holdLength==0){
                     totalAchts += 100;
                     poolIndex=0;
-                    while(poolIndex < tempRadians.Count){
-                        if(tempRadians[poolIndex]<notes[n].startTime-1200){
-                            tempRadians.RemoveAt(poolIndex);
+                    while(poolIndex < toDragPool.Count){
+                        if(toDragPool[poolIndex]<notes[n].startTime-1200){
+                            toDragPool.RemoveAt(poolIndex);
                         }else{
                             poolIndex++;
                         }
                     }
-                    tempRadians.Add(notes[n].startTime + 600);
-                    if(dragPoolSize < tempRadians.Count) dragPoolSize = tempRadians.Count;
+                    toDragPool.Add(notes[n].startTime + 600);
+                    if(dragPoolSize < toDragPool.Count) dragPoolSize = toDragPool.Count;
                 }else{
                     totalAchts += 200;
                     poolIndex = 0;
-                    while(poolIndex < tempDragHolds.Count){
-                        if(tempDragHolds[poolIndex]<notes[n].startTime-1200){
-                            tempDragHolds.RemoveAt(poolIndex);
+                    while(poolIndex < toD_holdPool.Count){
+                        if(toD_holdPool[poolIndex]<notes[n].startTime-1200){
+                            toD_holdPool.RemoveAt(poolIndex);
                         }else{
                             poolIndex++;
                         }
                     }
-                    tempDragHolds.Add(notes[n].startTime + (notes[n].holdLength<400 ? 400 : notes[n].holdLength) + 200);
-                    if(d_holdPoolSize < tempDragHolds.Count) d_holdPoolSize = tempDragHolds.Count;
+                    toD_holdPool.Add(notes[n].startTime + (notes[n].holdLength<400 ? 400 : notes[n].holdLength) + 200);
+                    if(d_holdPoolSize < toD_holdPool.Count) d_holdPoolSize = toD_holdPool.Count;
                 }
             }
 
@@ -380,41 +380,41 @@ public class TutorialMainScript : MonoBehaviour
             // Hint sectors are only shown for side and drag notes. This matches the spawn
             // condition in Update.
             if(notes[n].type!=1){
-                while(poolIndex < tempAchtTimes.Count){
-                    if(tempAchtTimes[poolIndex]<notes[n].startTime-700){
-                        tempAchtTimes.RemoveAt(poolIndex);
+                while(poolIndex < toHintSectorPool.Count){
+                    if(toHintSectorPool[poolIndex]<notes[n].startTime-700){
+                        toHintSectorPool.RemoveAt(poolIndex);
                     }else{
                         poolIndex++;
                     }
                 }
-                tempAchtTimes.Add(notes[n].startTime+600);
-                if(hintSectorPoolSize < tempAchtTimes.Count) hintSectorPoolSize = tempAchtTimes.Count;
+                toHintSectorPool.Add(notes[n].startTime+600);
+                if(hintSectorPoolSize < toHintSectorPool.Count) hintSectorPoolSize = toHintSectorPool.Count;
             }
 
             //Judge effect
             poolIndex=0;
             if(notes[n].type == 1){
-                while(poolIndex < tempCenterHoldTimes.Count){
-                    if(tempCenterHoldTimes[poolIndex]<notes[n].startTime-600){
-                        tempCenterHoldTimes.RemoveAt(poolIndex);
+                while(poolIndex < toC_judgeEffectPool.Count){
+                    if(toC_judgeEffectPool[poolIndex]<notes[n].startTime-600){
+                        toC_judgeEffectPool.RemoveAt(poolIndex);
                     }else{
                         poolIndex++;
                     }
                 }
                 // Center judge effects are reserved until 600 ms after a hold's end, and side
                 // effects until 800 ms after.
-                tempCenterHoldTimes.Add(notes[n].startTime+notes[n].holdLength+600);
-                if(c_judgeEffectPoolSize < tempCenterHoldTimes.Count) c_judgeEffectPoolSize = tempCenterHoldTimes.Count;
+                toC_judgeEffectPool.Add(notes[n].startTime+notes[n].holdLength+600);
+                if(c_judgeEffectPoolSize < toC_judgeEffectPool.Count) c_judgeEffectPoolSize = toC_judgeEffectPool.Count;
             }else{
-                while(poolIndex < tempSideHoldTimes.Count){
-                    if(tempSideHoldTimes[poolIndex]<notes[n].startTime-600){
-                        tempSideHoldTimes.RemoveAt(poolIndex);
+                while(poolIndex < toS_judgeEffectPool.Count){
+                    if(toS_judgeEffectPool[poolIndex]<notes[n].startTime-600){
+                        toS_judgeEffectPool.RemoveAt(poolIndex);
                     }else{
                         poolIndex++;
                     }
                 }
-                tempSideHoldTimes.Add(notes[n].startTime+notes[n].holdLength+800);
-                if(s_judgeEffectPoolSize < tempSideHoldTimes.Count) s_judgeEffectPoolSize = tempSideHoldTimes.Count;
+                toS_judgeEffectPool.Add(notes[n].startTime+notes[n].holdLength+800);
+                if(s_judgeEffectPoolSize < toS_judgeEffectPool.Count) s_judgeEffectPoolSize = toS_judgeEffectPool.Count;
             }
         }
 
@@ -568,17 +568,14 @@ public class TutorialMainScript : MonoBehaviour
             }
 
             // Graviton hints
-            if(true){
-                // Transits
-                bool encountered = false;
-                while(graHintCursor < graHintTimings.Count && trackTime >= graHintTimings[graHintCursor]){
-                    encountered=true;
-                    graHintCursor++;
-                }
-                if(encountered){
-                    foreach(GraHintController g in graHints){
-                        g.StartAnimation();
-                    }
+            bool graHintStart = false;
+            while(graHintCursor < graHintTimings.Count && trackTime >= graHintTimings[graHintCursor]){
+                graHintStart=true;
+                graHintCursor++;
+            }
+            if(graHintStart){
+                foreach(GraHintController g in graHints){
+                    g.StartAnimation();
                 }
             }
 
@@ -633,22 +630,22 @@ public class TutorialMainScript : MonoBehaviour
                 graState = 0;
             }
 
-            int newestScale=oldVibrateStage;
+            int currentStage=oldVibrateStage;
             // Advances to the latest entry already started. Pulses fire once per beat: at 120 bpm
             // currentCount rises every 500 ms, and a pulse also fires on entering a new stage.
-            while(newestScale < vibrateData.Length-1 && trackTime >= vibrateData[newestScale+1].start){
-                newestScale++;
+            while(currentStage < vibrateData.Length-1 && trackTime >= vibrateData[currentStage+1].start){
+                currentStage++;
             }
-            if(newestScale >= 0 && newestScale < vibrateData.Length-1){
-                int currentCount = Mathf.FloorToInt((trackTime-vibrateData[newestScale].start) * vibrateData[newestScale].bpm / 60000f);
+            if(currentStage >= 0 && currentStage < vibrateData.Length-1){
+                int currentCount = Mathf.FloorToInt((trackTime-vibrateData[currentStage].start) * vibrateData[currentStage].bpm / 60000f);
 
-                if(currentCount != oldVibrateCount || newestScale != oldVibrateStage){
+                if(currentCount != oldVibrateCount || currentStage != oldVibrateStage){
                     bgControl.Vibrate();
                 }
 
                 oldVibrateCount=currentCount;
             }
-            oldVibrateStage = newestScale;
+            oldVibrateStage = currentStage;
 
             //Check if new notes should be loaded
             while(headCursor<totalNotes-1 && trackTime >= notes[headCursor+1].startTime - 1000){
@@ -716,17 +713,17 @@ public class TutorialMainScript : MonoBehaviour
                         while(tailCursor < totalNotes && notes[tailCursor].status == 2){
                             tailCursor++;
                         }
-                        int typeTemp=-1, saveTemp=-1;
+                        int nextType=-1, nextIndex=-1;
                         // Finds the next note on the same knob. If it is a drag, the knob turns
                         // smoothly toward it, arriving at that note's time.
-                        for(int temp=c+1; temp<totalNotes && typeTemp==-1; temp++){
+                        for(int temp=c+1; temp<totalNotes && nextType==-1; temp++){
                             if(notes[temp].knob == notes[c].knob){
-                                typeTemp=notes[temp].type;
-                                saveTemp=temp;
+                                nextType=notes[temp].type;
+                                nextIndex=temp;
                             }
                         }
-                        if(typeTemp==2){
-                            knob[notes[c].knob].StartSmoothRotate(notes[saveTemp].angle, notes[saveTemp].startTime);
+                        if(nextType==2){
+                            knob[notes[c].knob].StartSmoothRotate(notes[nextIndex].angle, notes[nextIndex].startTime);
                         }
                     }   
                     if(notes[c].hintSector!=null) notes[c].hintSector.SetActive(false);
@@ -768,15 +765,15 @@ public class TutorialMainScript : MonoBehaviour
                     while(tailCursor < totalNotes && notes[tailCursor].status == 2){
                         tailCursor++;
                     }
-                    int typeTemp=-1, saveTemp=-1;
-                    for(int temp=c+1; temp<totalNotes && typeTemp==-1; temp++){
+                    int nextType=-1, nextIndex=-1;
+                    for(int temp=c+1; temp<totalNotes && nextType==-1; temp++){
                         if(notes[temp].knob == notes[c].knob){
-                            typeTemp=notes[temp].type;
-                            saveTemp=temp;
+                            nextType=notes[temp].type;
+                            nextIndex=temp;
                         }
                     }
-                    if(typeTemp==2){
-                        knob[notes[c].knob].StartSmoothRotate(notes[saveTemp].angle, notes[saveTemp].startTime);
+                    if(nextType==2){
+                        knob[notes[c].knob].StartSmoothRotate(notes[nextIndex].angle, notes[nextIndex].startTime);
                     }
                 }
             }
