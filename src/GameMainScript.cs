@@ -1193,7 +1193,7 @@ public class GameMainScript : MonoBehaviour
 							// Negative when the finger leaves before the hold ends. The release
 							// grade caps the head grade: releasing 60 ms early turns a head grade
 							// of 6 into at most 4, and a lower head grade is kept as it is.
-							int diff = trackTime - notes[holdingNote[i]].startTime - notes[holdingNote[i]].holdLength;
+							int releaseTiming = trackTime - notes[holdingNote[i]].startTime - notes[holdingNote[i]].holdLength;
 							if(notes[holdingNote[i]].prefab != null)
 							{
 								notes[holdingNote[i]].prefab.GetComponent<NoteController>().shouldRender = false;
@@ -1203,19 +1203,19 @@ public class GameMainScript : MonoBehaviour
 							notes[holdingNote[i]].status = 2;
 							// Releasing 34 ms or less before the end, or at any point after it,
 							// keeps the head grade unchanged.
-							if(diff >= -34) // 1/60 * 2 (=33.33ms)
+							if(releaseTiming >= -34) // 1/60 * 2 (=33.33ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge);
 							}
-							else if(diff >= -50) // 1/60 * 3 (=50ms)
+							else if(releaseTiming >= -50) // 1/60 * 3 (=50ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge < 5 ? notes[holdingNote[i]].headJudge : 5);
 							}
-							else if(diff >= -67) // 1/60 * 4 (=66.67ms)
+							else if(releaseTiming >= -67) // 1/60 * 4 (=66.67ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge < 4 ? notes[holdingNote[i]].headJudge : 4);
 							}
-							else if(diff >= -134) // 1/60 * 8 (=133.33ms)
+							else if(releaseTiming >= -134) // 1/60 * 8 (=133.33ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge < 3 ? notes[holdingNote[i]].headJudge : 3);
 							}
@@ -1234,7 +1234,7 @@ public class GameMainScript : MonoBehaviour
 					{
 						if(holdingNote[i] != -1 && Session.gameMode != 2)
 						{
-							int diff = trackTime - notes[holdingNote[i]].startTime - notes[holdingNote[i]].holdLength;
+							int releaseTiming = trackTime - notes[holdingNote[i]].startTime - notes[holdingNote[i]].holdLength;
 							if(notes[holdingNote[i]].prefab != null)
 							{
 								notes[holdingNote[i]].prefab.GetComponent<NoteController>().shouldRender = false;
@@ -1242,19 +1242,19 @@ public class GameMainScript : MonoBehaviour
 							}
 							notes[holdingNote[i]].prefab = null;
 							notes[holdingNote[i]].status = 2;
-							if(diff >= -34) // 1/60 * 2 (=33.33ms)
+							if(releaseTiming >= -34) // 1/60 * 2 (=33.33ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge);
 							}
-							else if(diff >= -50) // 1/60 * 3 (=50ms)
+							else if(releaseTiming >= -50) // 1/60 * 3 (=50ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge < 5 ? notes[holdingNote[i]].headJudge : 5);
 							}
-							else if(diff >= -67) // 1/60 * 4 (=66.67ms)
+							else if(releaseTiming >= -67) // 1/60 * 4 (=66.67ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge < 4 ? notes[holdingNote[i]].headJudge : 4);
 							}
-							else if(diff >= -134) // 1/60 * 8 (=133.33ms)
+							else if(releaseTiming >= -134) // 1/60 * 8 (=133.33ms)
 							{
 								StartJudgeEffect(notes[holdingNote[i]], notes[holdingNote[i]].headJudge < 3 ? notes[holdingNote[i]].headJudge : 3);
 							}

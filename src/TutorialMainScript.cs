@@ -1111,7 +1111,7 @@ public class TutorialMainScript : MonoBehaviour
         track.Pause();
 
         // Waits 30 frames before showing the next panel.
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
 
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialsidetap1"));
@@ -1136,7 +1136,7 @@ public class TutorialMainScript : MonoBehaviour
         gameStatus=2;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
 
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialsidehold1"));
@@ -1161,7 +1161,7 @@ public class TutorialMainScript : MonoBehaviour
         gameStatus=2;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
 
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialcentertap1"));
@@ -1184,7 +1184,7 @@ public class TutorialMainScript : MonoBehaviour
         gameStatus=2;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
         
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialcenterhold1"));
@@ -1207,7 +1207,7 @@ public class TutorialMainScript : MonoBehaviour
         gameStatus=2;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
 
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialdrag1"));
@@ -1231,7 +1231,7 @@ public class TutorialMainScript : MonoBehaviour
         gameStatus=2;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
 
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialdraghold1"));
@@ -1255,7 +1255,7 @@ public class TutorialMainScript : MonoBehaviour
         gameStatus=2;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
         
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialsimul"));
@@ -1276,7 +1276,7 @@ public class TutorialMainScript : MonoBehaviour
         gameStatus=2;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
 
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialgratrans1"));
@@ -1309,7 +1309,7 @@ public class TutorialMainScript : MonoBehaviour
         Session.gameMode=0;
         track.Pause();
 
-        for(int doubletime=0; doubletime<30; doubletime++) yield return null;
+        for(int frame=0; frame<30; frame++) yield return null;
         
         tutorialMsg.Clear();
         tutorialMsg.Add(DataManager.LocaleString("tutorialintroend"));
