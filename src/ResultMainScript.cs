@@ -183,9 +183,9 @@ public class ResultMainScript : InteractableInterface {
 			foreach(string songid in DataManager.unlockData.Keys){
 				DataManager.UnlockData[] details;
 				if(DataManager.unlockData.TryGetValue(songid, out details)){
-					bool flag = true;
+					bool conditionsMet = true;
 					int unlockSongIndex;
-					for(int i = 0; i<details.Length && flag; i++){
+					for(int i = 0; i<details.Length && conditionsMet; i++){
 						unlockSongIndex = DataManager.FindSongFromID(details[i].songID);
 						// The "now" types check only this play (same song, same chart, required
 						// mode); the other types read stored records, so records written above
@@ -209,11 +209,11 @@ public class ResultMainScript : InteractableInterface {
 							||
 							(details[i].type == "maxCombo" && DataManager.songData[unlockSongIndex].record[details[i].chart].maxCombo < details[i].amount)
 						) {
-							flag = false;
+							conditionsMet = false;
 						}
 					}
 					// The stored flag keeps a song already unlocked from being announced twice.
-					if(flag && PlayerPrefs.GetInt(songid + "_unlocked", 0) == 0){
+					if(conditionsMet && PlayerPrefs.GetInt(songid + "_unlocked", 0) == 0){
 						unlockSongIndex = DataManager.FindSongFromID(songid);
 						DataManager.songData[unlockSongIndex].unlocked = true;
 						DataManager.songData[unlockSongIndex].chartsUnlocked = 3;
@@ -277,14 +277,6 @@ public class ResultMainScript : InteractableInterface {
 			// Saved before the animation starts, so leaving the screen early still keeps records
 			// and points.
 			PlayerPrefs.Save();
-
-			string resultList = string.Empty;
-			for(int i = 0; i<unlockData.Count; i++){
-				for(int j = 0; j<unlockData[i].Length; j++){
-					resultList += unlockData[i][j] + ", ";
-				}
-				resultList += "\n";
-			}
 		}
 		// Runs for every mode: a still-locked non-default song, or chart 3 whose ECS flag is
 		// unset, clears the temporary unlocks. The && binds tighter than ||.
@@ -586,10 +578,6 @@ public class ResultMainScript : InteractableInterface {
 				// ガチャ
 				int rnd = UnityEngine.Random.Range (0, totalProbability);
 				int index = 0;
-				string dialogMsg = string.Empty;
-				for(int i = 0; i < challengeResultList.Count; i++){
-					dialogMsg += challengeResultList [i] + " : " + probabilityList [i].ToString() + "\n";
-				} dialogMsg += rnd.ToString();
 				// Subtracts weights until the value goes negative, so rnd 0 to 59 picks the first
 				// entry when it weighs 60.
 				while (rnd >= 0) {
@@ -600,32 +588,32 @@ public class ResultMainScript : InteractableInterface {
 
 				// Layout: "ROULETTE", then a label and weight pair per entry, then the chosen
 				// label in the last slot.
-				string[] resultList0 = new string[probabilityList.Count * 2 + 2];
-				resultList0 [0] = "ROULETTE";
+				string[] challengeRoulette = new string[probabilityList.Count * 2 + 2];
+				challengeRoulette [0] = "ROULETTE";
 				for(int i = 0; i < probabilityList.Count; i++){
 					if(challengeResultList [i] == "REKAKERA"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("regular") + DataManager.LocaleString("kakera");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("regular") + DataManager.LocaleString("kakera");
 					}else if(challengeResultList [i] == "SPKAKERA"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("special") + DataManager.LocaleString("kakera");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("special") + DataManager.LocaleString("kakera");
 					}else if(challengeResultList [i] == "REUNLOCK"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("regular") + DataManager.LocaleString("songunlock2");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("regular") + DataManager.LocaleString("songunlock2");
 					}else if(challengeResultList [i] == "SPUNLOCK"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("special") + DataManager.LocaleString("songunlock2");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("special") + DataManager.LocaleString("songunlock2");
 					}else if(challengeResultList [i] == "CHALLENGE"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("spchallenge");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("spchallenge");
 					}else if(challengeResultList[i] == "100P"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("songpoints") + " " + (DataManager.isPremiere ? "120p" : "100p");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("songpoints") + " " + (DataManager.isPremiere ? "120p" : "100p");
 					}else if(challengeResultList[i] == "200P"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("songpoints") + " " + (DataManager.isPremiere ? "240p" : "200p");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("songpoints") + " " + (DataManager.isPremiere ? "240p" : "200p");
 					}else if(challengeResultList[i] == "300P"){
-						resultList0 [i * 2 + 1] = DataManager.LocaleString("songpoints") + " " + (DataManager.isPremiere ? "360p" : "300p");
+						challengeRoulette [i * 2 + 1] = DataManager.LocaleString("songpoints") + " " + (DataManager.isPremiere ? "360p" : "300p");
 					}
 					if(i == index){
-						resultList0 [probabilityList.Count * 2 + 1] = resultList0 [i * 2 + 1];
+						challengeRoulette [probabilityList.Count * 2 + 1] = challengeRoulette [i * 2 + 1];
 					}
-					resultList0 [i * 2 + 2] = probabilityList [i].ToString();
+					challengeRoulette [i * 2 + 2] = probabilityList [i].ToString();
 				}
-				unlockData.Add(resultList0);
+				unlockData.Add(challengeRoulette);
 
 				// ガチャ結果
 				if(challengeResultList [index] == "100P"){
@@ -658,30 +646,30 @@ public class ResultMainScript : InteractableInterface {
 						}
 						
 						// ガチャ
-						int rnd_1 = UnityEngine.Random.Range (0, rouletteList.Count);
-						int index_1 = 0;
-						// Ends with index_1 equal to rnd_1, giving every listed song the same
+						int songRnd = UnityEngine.Random.Range (0, rouletteList.Count);
+						int songIndex = 0;
+						// Ends with songIndex equal to songRnd, giving every listed song the same
 						// chance.
-						while (rnd_1 >= 0) {
-							rnd_1 --;
-							index_1++;
+						while (songRnd >= 0) {
+							songRnd --;
+							songIndex++;
 						}
-						index_1 --;
+						songIndex --;
 						string[] resultList = new string[rouletteList.Count * 2 + 2];
 						resultList [0] = "ROULETTE";
 						for(int i = 0; i < rouletteList.Count; i++){
 							resultList [i * 2 + 1] = DataManager.songData[DataManager.FindSongFromID(rouletteList[i])].songName;
-							if(i == index_1){
+							if(i == songIndex){
 								resultList [rouletteList.Count * 2 + 1] = resultList [i * 2 + 1];
 							}
 							resultList [i * 2 + 2] = "1";
 						}
 						unlockData.Add(resultList);
-						int unlockSongIndex = DataManager.FindSongFromID(rouletteList[index_1]);
+						int unlockSongIndex = DataManager.FindSongFromID(rouletteList[songIndex]);
 						DataManager.songData[unlockSongIndex].unlocked = true;
 						DataManager.songData[unlockSongIndex].chartsUnlocked = 3;
-						unlockData.Add(new string[3] {"SONG", rouletteList[index_1], DataManager.songData[unlockSongIndex].songName});
-						PlayerPrefs.SetInt(rouletteList[index_1]+"_unlocked", 1);
+						unlockData.Add(new string[3] {"SONG", rouletteList[songIndex], DataManager.songData[unlockSongIndex].songName});
+						PlayerPrefs.SetInt(rouletteList[songIndex]+"_unlocked", 1);
 					}
 					PlayerPrefs.SetInt ("kakera", Session.songKakera);
 				}else if(challengeResultList [index] == "REUNLOCK"){
@@ -696,28 +684,28 @@ public class ResultMainScript : InteractableInterface {
 					}
 					
 					// ガチャ
-					int rnd_1 = UnityEngine.Random.Range (0, rouletteList.Count);
-					int index_1 = 0;
-					while (rnd_1 >= 0) {
-						rnd_1 --;
-						index_1++;
+					int songRnd = UnityEngine.Random.Range (0, rouletteList.Count);
+					int songIndex = 0;
+					while (songRnd >= 0) {
+						songRnd --;
+						songIndex++;
 					}
-					index_1 --;
+					songIndex --;
 					string[] resultList = new string[rouletteList.Count * 2 + 2];
 					resultList [0] = "ROULETTE";
 					for(int i = 0; i < rouletteList.Count; i++){
 						resultList [i * 2 + 1] = DataManager.songData[DataManager.FindSongFromID(rouletteList[i])].songName;
-						if(i == index_1){
+						if(i == songIndex){
 							resultList [rouletteList.Count * 2 + 1] = resultList [i * 2 + 1];
 						}
 						resultList [i * 2 + 2] = "1";
 					}
 					unlockData.Add(resultList);
-					int unlockSongIndex = DataManager.FindSongFromID(rouletteList[index_1]);
+					int unlockSongIndex = DataManager.FindSongFromID(rouletteList[songIndex]);
 					DataManager.songData[unlockSongIndex].unlocked = true;
 					DataManager.songData[unlockSongIndex].chartsUnlocked = 3;
-					unlockData.Add(new string[3] {"SONG", rouletteList[index_1], DataManager.songData[unlockSongIndex].songName});
-					PlayerPrefs.SetInt(rouletteList[index_1]+"_unlocked", 1);
+					unlockData.Add(new string[3] {"SONG", rouletteList[songIndex], DataManager.songData[unlockSongIndex].songName});
+					PlayerPrefs.SetInt(rouletteList[songIndex]+"_unlocked", 1);
 				}else if(challengeResultList [index] == "SPKAKERA"){
 					unlockData.Add (new string[3] {"GETKAKERA","special","1"});
 					unlockData.Add (new string[4] {"KAKERA","special", Session.songSPKakera.ToString(), (Session.songSPKakera + 1).ToString()});
@@ -734,30 +722,30 @@ public class ResultMainScript : InteractableInterface {
 						}
 						
 						// ガチャ
-						int rnd_1 = UnityEngine.Random.Range (0, spRouletteList.Count);
-						int index_1 = 0;
-						while (rnd_1 >= 0) {
-							rnd_1 --;
-							index_1++;
+						int songRnd = UnityEngine.Random.Range (0, spRouletteList.Count);
+						int songIndex = 0;
+						while (songRnd >= 0) {
+							songRnd --;
+							songIndex++;
 						}
-						index_1 --;
+						songIndex --;
 						string[] resultList = new string[spRouletteList.Count * 2 + 2];
 						resultList [0] = "ROULETTE";
 						for(int i = 0; i < spRouletteList.Count; i++){
 							resultList [i * 2 + 1] = DataManager.songData[DataManager.FindSongFromID(spRouletteList[i])].songName;
-							if(i == index_1){
+							if(i == songIndex){
 								resultList [spRouletteList.Count * 2 + 1] = resultList [i * 2 + 1];
 							}
 							resultList [i * 2 + 2] = "1";
 						}
 						unlockData.Add(resultList);
-						int unlockSongIndex = DataManager.FindSongFromID(spRouletteList[index_1]);
+						int unlockSongIndex = DataManager.FindSongFromID(spRouletteList[songIndex]);
 						DataManager.songData[unlockSongIndex].unlocked = true;
 						// Songs from the special list keep their ECS chart when it was already
 						// opened.
 						DataManager.songData[unlockSongIndex].chartsUnlocked = DataManager.songData[unlockSongIndex].ecsUnlocked ? 4 : 3;
-						unlockData.Add(new string[3] {"SONG", spRouletteList[index_1], DataManager.songData[unlockSongIndex].songName});
-						PlayerPrefs.SetInt(spRouletteList[index_1]+"_unlocked", 1);
+						unlockData.Add(new string[3] {"SONG", spRouletteList[songIndex], DataManager.songData[unlockSongIndex].songName});
+						PlayerPrefs.SetInt(spRouletteList[songIndex]+"_unlocked", 1);
 					}
 					PlayerPrefs.SetInt ("spkakera", Session.songSPKakera);
 				}else if(challengeResultList [index] == "SPUNLOCK"){
@@ -770,28 +758,28 @@ public class ResultMainScript : InteractableInterface {
 					}
 					
 					// ガチャ
-					int rnd_1 = UnityEngine.Random.Range (0, spRouletteList.Count);
-					int index_1 = 0;
-					while (rnd_1 >= 0) {
-						rnd_1 --;
-						index_1++;
+					int songRnd = UnityEngine.Random.Range (0, spRouletteList.Count);
+					int songIndex = 0;
+					while (songRnd >= 0) {
+						songRnd --;
+						songIndex++;
 					}
-					index_1 --;
+					songIndex --;
 					string[] resultList = new string[spRouletteList.Count * 2 + 2];
 					resultList [0] = "ROULETTE";
 					for(int i = 0; i < spRouletteList.Count; i++){
 						resultList [i * 2 + 1] = DataManager.songData[DataManager.FindSongFromID(spRouletteList[i])].songName;
-						if(i == index_1){
+						if(i == songIndex){
 							resultList [spRouletteList.Count * 2 + 1] = resultList [i * 2 + 1];
 						}
 						resultList [i * 2 + 2] = "1";
 					}
 					unlockData.Add(resultList);
-					int unlockSongIndex = DataManager.FindSongFromID(spRouletteList[index_1]);
+					int unlockSongIndex = DataManager.FindSongFromID(spRouletteList[songIndex]);
 					DataManager.songData[unlockSongIndex].unlocked = true;
 					DataManager.songData[unlockSongIndex].chartsUnlocked = DataManager.songData[unlockSongIndex].ecsUnlocked ? 4 : 3;
-					unlockData.Add(new string[3] {"SONG", spRouletteList[index_1], DataManager.songData[unlockSongIndex].songName});
-					PlayerPrefs.SetInt(spRouletteList[index_1]+"_unlocked", 1);
+					unlockData.Add(new string[3] {"SONG", spRouletteList[songIndex], DataManager.songData[unlockSongIndex].songName});
+					PlayerPrefs.SetInt(spRouletteList[songIndex]+"_unlocked", 1);
 				}else if(challengeResultList [index] == "CHALLENGE"){
 					// Unlocks in memory only, with no stored flag, so these songs stay open until
 					// temporary unlocks are reset.

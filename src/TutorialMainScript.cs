@@ -418,16 +418,6 @@ public class TutorialMainScript : MonoBehaviour
             }
         }
 
-        string debugText = string.Empty;
-        debugText += "Hint Sector Pool Size = " + hintSectorPoolSize.ToString() +
-                    "\nSide Click Pool Size = " + s_clickPoolSize.ToString() +
-                    "\nCenter Click Pool Size = " + c_clickPoolSize.ToString() +
-                    "\nDrag Pool Size = " + dragPoolSize.ToString() +
-                    "\nSide Hold Pool Size = " + s_holdPoolSize.ToString() +
-                    "\nCenter Hold Pool Size = " + c_holdPoolSize.ToString() +
-                    "\nDrag Hold Pool Size = " + d_holdPoolSize.ToString() +
-                    "\nSide Judge Effect Pool Size = " + s_judgeEffectPoolSize.ToString() +
-                    "\nCenter Judge Effect Pool Size = " + c_judgeEffectPoolSize.ToString();
 
         //Load judge effect sprites
         for(int j=0; j<4; j++){
