@@ -399,18 +399,18 @@ public class DataManager : MonoBehaviour {
 	private void ResetPurchasesIfDataLost(){
 		for(int i=0;i<productData.Length;i++){
 			if(productData[i].purchased && productData[i].type != "consumable"){
-				bool doesConflict = true;
+				bool grantsInEffect = true;
 				for(int j=0;j<productData[i].addItems.Length;j++){
-					if(productData[i].addItems[j].addType == "premierestatus" && !isPremiere){doesConflict = false;}
+					if(productData[i].addItems[j].addType == "premierestatus" && !isPremiere){grantsInEffect = false;}
 				}
 				for(int j=0;j<productData[i].unlockSongs.Length;j++){
 					// An unknown song id resolves to index 0 through FindSongFromID and checks
 					// that song instead.
 					if(!songData[FindSongFromID(productData[i].unlockSongs[j])].unlocked){
-						doesConflict = false;
+						grantsInEffect = false;
 					}
 				}
-				if(!doesConflict){productData[i].purchased = false;}
+				if(!grantsInEffect){productData[i].purchased = false;}
 			}
 		}
 	}

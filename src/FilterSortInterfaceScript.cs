@@ -251,9 +251,9 @@ public class FilterSortInterfaceScript : InteractableInterface
 						// A filter with no matches is refused, and nothing is saved.
 						if (numPossibleSongs == 0) {
 							GetComponent <AudioSource> ().PlayOneShot (btnSfx);
-							GameObject thing = Instantiate (dialogPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-							DialogController t = thing.GetComponent <DialogController> ();
-							t.Setup (DataManager.LocaleString ("filtersort2"), DataManager.LocaleString ("cannotzerosong"), 0, this);
+							GameObject dialogObj = Instantiate (dialogPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+							DialogController dialog = dialogObj.GetComponent <DialogController> ();
+							dialog.Setup (DataManager.LocaleString ("filtersort2"), DataManager.LocaleString ("cannotzerosong"), 0, this);
 						} else {
 							// Session keeps the choice for this run; PlayerPrefs keeps it across
 							// launches.

@@ -71,9 +71,9 @@ public class PausePanelController : InteractableInterface {
 					     && DataManager.ShowDataAt (Session.selected).pack != "default")
 					    || (tempC == 3 && PlayerPrefs.GetInt (Session.songIDCursor + "_ecsunlocked", 0) == 0)) {
 						GetComponent<AudioSource> ().PlayOneShot (resumeSfx);
-						GameObject canvasp = (GameObject)Instantiate (dialogPrefab, Vector3.zero, Quaternion.identity);
-						DialogController canvasc = canvasp.GetComponent<DialogController> ();
-						canvasc.Setup (DataManager.LocaleString ("pause"), DataManager.LocaleString ("noretryforchallenge"), 0, this);
+						GameObject dialogObj = (GameObject)Instantiate (dialogPrefab, Vector3.zero, Quaternion.identity);
+						DialogController dialog = dialogObj.GetComponent<DialogController> ();
+						dialog.Setup (DataManager.LocaleString ("pause"), DataManager.LocaleString ("noretryforchallenge"), 0, this);
 					} else {
 						GetComponent<AudioSource> ().PlayOneShot (restartSfx);
 						interactable = false;
