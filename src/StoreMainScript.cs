@@ -25,7 +25,7 @@ public class StoreMainScript : InteractableInterface
     public GameObject dialogPrefab;
     public AudioClip decideSfx, backSfx, selectSfx, pageSfx;
     public GameObject loadingLogo;
-    private GateController gate1;
+    private GateController modeGate;
     public ButtonHighlightAnimation btnHighlight;
     public Sprite backHighlight, restoreHighlight;
     public Sprite originalToolbar, iOSToolbar;
@@ -443,11 +443,11 @@ public class StoreMainScript : InteractableInterface
         base.GetComponent<AudioSource>().PlayOneShot(backSfx);
         // The mode scene loads only after the gate has fully shut, so the scene change happens
         // behind it.
-        gate1 = (Instantiate(gatePrefab, Vector3.zero,
+        modeGate = (Instantiate(gatePrefab, Vector3.zero,
             Quaternion.identity) as GameObject).GetComponent<GateController>();
-        gate1.SetName(DataManager.LocaleString("modeselect"));
-        gate1.StartState(1);
-        while (!gate1.shut)
+        modeGate.SetName(DataManager.LocaleString("modeselect"));
+        modeGate.StartState(1);
+        while (!modeGate.shut)
             yield return null;
         Instantiate(loadingLogo, new Vector3(3.6f, -2f), Quaternion.identity);
         SceneManager.LoadSceneAsync("Mode");
